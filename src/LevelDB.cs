@@ -1,0 +1,25 @@
+using System;
+using System.Security.Cryptography;
+using UnityEngine;
+using DG.Tweening;
+
+public class LevelDB
+{ 
+    private static string _L_path = "Levels/";
+
+    public static LevelData LoadLevelData(int level)
+    {
+        Debug.Log(_L_path + level);
+        TextAsset levelAsset = Resources.Load<TextAsset>(_L_path + level);
+        LevelData levelData;
+        if (levelAsset == null)
+            Debug.Log("[LevelLoader]: Load error >>> No level " + level);
+        else
+        {
+            String levelString = levelAsset.ToString();
+            levelData = JsonUtility.FromJson<LevelData>(levelString);
+            return levelData;
+        }
+        return null;
+    }
+}
