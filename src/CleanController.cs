@@ -27,7 +27,7 @@ public class CleanController {
 		}
 	}
 
-	public void StartClean(GameController gameController,bool isNotDoCombine,float cleanDelay){
+	public void StartClean(GameController gameController,bool isNotDoCombine,float cleanDelay = 0.5f){
 		this._IsNotDoCombine = isNotDoCombine;
 		this._cleanDelay = cleanDelay;
 		StartClean (gameController);

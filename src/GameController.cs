@@ -50,7 +50,7 @@ public class GameController : MonoBehaviour
             else {
                 _currentPlayerMoveNum = value;
             }
-            if (Helper.SD().type == LevelType.Target && CurrentPlayerScore >= GameData.SD().targetScore && Helper.GC().CurrentPlayerMoveNum <= 0)
+            if (Helper.SD().type == LevelType.TargetSore && CurrentPlayerScore >= GameData.SD().targetScore && Helper.GC().CurrentPlayerMoveNum <= 0)
             {
                 SwitchToGameCompleteState();
             }
@@ -250,7 +250,7 @@ public class GameController : MonoBehaviour
             }
         }
     }
-    public void BoosterEffect(BoosterType bType, Block targetBlock, Vector2 targetPos)
+    public void BoosterEffect(BoosterType bType, Block targetBlock = null, Vector2 targetPos = default)
     {
         if (targetBlock != null)
         {

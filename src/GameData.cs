@@ -961,6 +961,7 @@ public class GameData : MonoBehaviour
     public bool isHideApi = false;
     public bool isOpenAd = false;
     public bool isJumpToGamePlay = false;
+    public bool isInGame = false;
     public void PlayBGMOpen()
     {
         if (!gameSaveData.isMuteBGM && !BGMOpen.isPlaying)

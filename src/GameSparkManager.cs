@@ -6,11 +6,9 @@ using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Api.Messages;
 using GameSparks.Core;
-using GameSparks.RT;
 using GameSparks;
 using Facebook.Unity;
 using Newtonsoft.Json;
-using Stores;
 
 public class GameSparkManager
 {

@@ -34,6 +34,7 @@ public enum BoosterType
     BoosterType_MagicCandy,
     BoosterType_BlockFallSlow,
     BoosterType_None,
+    BoosterType_Aidman = BoosterType_Hammer,
 }
 
 public enum ConectFacebookState
@@ -152,6 +153,7 @@ public enum PlayerGuideType
     starGuideUnlocked,
     crossGuideUnloced,
     collect,
+    helpBtnTeach = 0,
 }
 
 public enum SqaureType

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GameSparks.Core;
-using GameSparks.RT;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GameSparks.Core;
-using GameSparks.RT;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
@@ -10,7 +9,7 @@ using UnityEngine.UI;
 /// 面板
 /// 
 /// </summary>
-public class MessagePanel : MonoBehaviour
+public partial class MessagePanel : MonoBehaviour
 {
     public GameObject messageCell;
     private GameMessage message;

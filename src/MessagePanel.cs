@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using  DG.Tweening;
 
-public class MessagePanel : MonoBehaviour
+public partial class MessagePanel : MonoBehaviour
 {
     public GameObject cellContainer;
     public MessageCellFriendRequest friendRequestCell;

@@ -1,12 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnigramLib;
 using Facebook.Unity;
 using System;
 using DG.Tweening;
 using GameSparks.Api.Responses;
-using SimpleJSON;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using I2.Loc;

@@ -18,7 +18,7 @@ public class PauseGameController : MonoBehaviour
     {
         helpPanel.SetActive(false);
         giveupPanel.SetActive(true);
-        GameData.Instance().isInGame = false;
+        GameData.Instance.isInGame = false;
     }
 
     public void GiveUpAndHelp()

@@ -7,7 +7,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Rank;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using System.Linq;

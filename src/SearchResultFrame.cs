@@ -2,13 +2,11 @@
  * Holds the references for one friend search result row: avatar, texts, tick and add-friend
  * button. It has no behaviour of its own.
  */
-using Coffee.UIExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Facebook.Unity;
 using GameSparks.Api.Messages;
 using DG.Tweening;
-using TMPro;
 using GameSparks.Api.Requests;
 
 
