@@ -278,7 +278,7 @@ namespace DG.Tweening
         {
             if (driver == null)
             {
-                GameObject go = new GameObject("[DOTween]");
+                GameObject go = new GameObject("[DOTween]") { hideFlags = HideFlags.HideAndDontSave };
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 driver = go.AddComponent<DOTweenComponent>();
             }

@@ -30,9 +30,11 @@ namespace GameSparks.Core
         static readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
         static GSDriver driver;
 
+        static GS() { Engine.Resetting += () => LocalServer.Reset(); }
+
         public static bool Available => true;
 
-        public static bool Authenticated { get { CheckDriver(); return LocalServer.LoggedIn; } }
+        public static bool Authenticated => LocalServer.LoggedIn;
 
         // Drops the session and every pending answer.
         public static void Reset()
@@ -41,11 +43,10 @@ namespace GameSparks.Core
             LocalServer.LogOut();
         }
 
-        // A destroyed driver (e.g. after Engine.Reset) means the app restarted: the session is gone.
+        // Made on first use, and again after Engine.Reset (which also ends the session: LocalServer.Reset).
         static void CheckDriver()
         {
             if (driver != null) return;
-            Reset();
             var go = new GameObject("GameSparks");
             go.hideFlags = HideFlags.HideAndDontSave;
             UnityEngine.Object.DontDestroyOnLoad(go);

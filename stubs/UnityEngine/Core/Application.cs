@@ -19,12 +19,9 @@ namespace UnityEngine
         static bool s_InLog;
 
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.s_DataPath); return Engine.s_DataPath; } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string identifier { get { return "com.example.puzzle"; } }
-        public static string version { get { return "1.0"; } }
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability { get { return Engine.InternetReachability; } }
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
@@ -54,10 +51,8 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, "Warning: ", Str(message), ""); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, "Error: ", Str(message), ""); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception)
         {
             Console.Error.WriteLine("Exception: " + exception);

@@ -15,9 +15,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 6.4f;
-        public Color backgroundColor = Color.black;
-        public float depth;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
 
         // The enabled camera on an active object tagged "MainCamera".
         public static Camera main
@@ -31,8 +28,6 @@ namespace UnityEngine
         }
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
         float UnitsPerPixel { get { return 2f * orthographicSize / Screen.height; } }
 
         public Vector3 ScreenToWorldPoint(Vector3 p)

@@ -80,7 +80,6 @@ namespace UnityEngine
                 if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_Asset && !go.m_DontDestroy) DestroyNow(go);
             s_Objects.RemoveAll(g => g.m_Destroyed);
             s_ActiveScene = name;
-            Time.LevelLoaded();
             s_Loading = true;
             try { builder(); }
             finally { s_Loading = false; }

@@ -89,12 +89,6 @@ namespace UnityEngine
             foreach (var c in m_Components) if (c is T t) list.Add(t);
             return list.ToArray();
         }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in m_Components) if (type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
 
         internal void Collect<T>(List<T> list, bool includeInactive, bool firstOnly)
         {
@@ -148,18 +142,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in Engine.s_Objects) if (go.IsRunning && go.m_Tag == tag) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in Engine.s_Objects) if (go.IsRunning && go.m_Tag == tag) list.Add(go);
-            return list.ToArray();
         }
     }
 }

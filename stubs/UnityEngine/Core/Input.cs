@@ -10,11 +10,8 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
-        static float s_LevelLoadTime;
 
         internal static void BeginFrame(float step)
         {
@@ -24,10 +21,9 @@ namespace UnityEngine
             deltaTime = step * timeScale;
             time += deltaTime;
         }
-        internal static void LevelLoaded() { s_LevelLoadTime = time; }
         internal static void Reset(float step)
         {
-            time = unscaledTime = s_LevelLoadTime = 0;
+            time = unscaledTime = 0;
             deltaTime = unscaledDeltaTime = step;
             timeScale = 1f;
             frameCount = 0;
@@ -90,6 +86,5 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 720;
         public static int height { get; internal set; } = 1280;
-        public static float dpi { get { return 320f; } }
     }
 }

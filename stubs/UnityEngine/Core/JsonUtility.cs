@@ -1,7 +1,7 @@
 // Stands in for UnityEngine.JsonUtility on top of Newtonsoft.Json, with Unity's field rules: public or
 // [SerializeField] fields of serializable types, no properties, no dictionaries, no Object references.
 // A type implementing ISerializationCallbackReceiver gets OnBeforeSerialize before ToJson writes it and
-// OnAfterDeserialize after FromJson / FromJsonOverwrite fill it (nested values too).
+// OnAfterDeserialize after FromJson fills it (nested values too).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -26,7 +26,6 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
         public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, s_Settings); }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, s_Settings); }
         public static string ToJson(object obj) { return ToJson(obj, false); }
         public static string ToJson(object obj, bool prettyPrint)
         {

@@ -323,6 +323,8 @@ namespace UnityEngine
                     if ((bool)p.GetValue(c)) visible = true;
                 }
                 if (!hasRenderer || visible == go.m_Visible) continue;
+                // Held back until the object's scripts have had Start (which may set the hidden state).
+                if (go.m_Components.Exists(c => c is MonoBehaviour mb && mb.m_OnEnabled && !mb.m_Started)) continue;
                 go.m_Visible = visible;
                 foreach (var c in go.m_Components.ToArray())
                     if (c is MonoBehaviour mb && !mb.m_Destroyed) Send(mb, visible ? "OnBecameVisible" : "OnBecameInvisible");

@@ -55,11 +55,6 @@ namespace UnityEngine
         {
             return Hits(origin, layerMask).ToArray();
         }
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = Hits(point, layerMask);
-            return hits.Count > 0 ? hits[0].collider : null;
-        }
 
         // Colliders under the point, in creation order of their objects.
         static List<RaycastHit2D> Hits(Vector2 point, int layerMask)
