@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public static partial class Engine
     {
-        sealed class InvokeEntry { public MonoBehaviour mb; public string name; public float due, rate; public int frame; }
+        sealed class InvokeEntry { public MonoBehaviour mb; public string name; public float due; public int frame; }
         sealed class DestroyEntry { public Object obj; public float due; }
 
         static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
@@ -152,9 +152,9 @@ namespace UnityEngine
         }
 
         // Invoke: called on the runtime type after the delay (scaled time), never in the frame it was asked.
-        internal static void AddInvoke(MonoBehaviour mb, string name, float time, float rate)
+        internal static void AddInvoke(MonoBehaviour mb, string name, float time)
         {
-            s_Invokes.Add(new InvokeEntry { mb = mb, name = name, due = Time.time + time, rate = rate, frame = Time.frameCount });
+            s_Invokes.Add(new InvokeEntry { mb = mb, name = name, due = Time.time + time, frame = Time.frameCount });
         }
         internal static void CancelInvoke(MonoBehaviour mb, string name)
         {
@@ -170,8 +170,7 @@ namespace UnityEngine
             {
                 if (e.mb.m_Destroyed) { s_Invokes.Remove(e); continue; }
                 if (Time.frameCount <= e.frame || !Due(e.due) || !s_Invokes.Contains(e)) continue;
-                if (e.rate > 0) { e.due += e.rate; e.frame = Time.frameCount; }
-                else s_Invokes.Remove(e);
+                s_Invokes.Remove(e);
                 var m = FindMethod(e.mb.GetType(), e.name, 0);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + e.mb.GetType().Name + "." + e.name + " couldn't be called.");
                 else Call(e.mb, m, null);

@@ -1,0 +1,10 @@
+// The "Level" scene.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static void BuildLevel()
+    {
+        Camera();
+    }
+}

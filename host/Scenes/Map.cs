@@ -1,0 +1,10 @@
+// The "Map" scene.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static void BuildMap()
+    {
+        Camera();
+    }
+}
