@@ -74,6 +74,7 @@ public class GameHost
 
     public void Tap(float x, float y)
     {
+        if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(null);
         Touch(x, y);
         Input.SetMouseButton(0, true);
         Engine.Step();
@@ -83,6 +84,7 @@ public class GameHost
 
     public void Drag(float x1, float y1, float x2, float y2, int frames = 8)
     {
+        if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(null);
         Touch(x1, y1);
         Input.SetMouseButton(0, true);
         Engine.Step();

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -83,6 +84,20 @@ public static class Kit
         var arr = new Sprite[count];
         for (int i = 0; i < count; i++) arr[i] = Sprite(name + i);
         return arr;
+    }
+
+    // A DOTweenAnimation as the editor sets one up for a panel opened more than once: played by code
+    // (autoPlay false), kept when complete (autoKill false). Add it before the script that plays it.
+    public static DOTweenAnimation Tween(GameObject go, DOTweenAnimation.AnimationType type, Vector3 end, float duration, string id = "")
+    {
+        var tw = go.AddComponent<DOTweenAnimation>();
+        tw.animationType = type;
+        tw.endValueV3 = end;
+        tw.duration = duration;
+        tw.id = id;
+        tw.autoPlay = false;
+        tw.autoKill = false;
+        return tw;
     }
 
     public static GameObject Prefab(string name, Action<GameObject> build)

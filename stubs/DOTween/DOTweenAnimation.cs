@@ -22,6 +22,7 @@ namespace DG.Tweening
         public float endValueFloat;
         public Color endValueColor = new Color(1, 1, 1, 1);
         public UnityEvent onComplete = new UnityEvent();
+        public UnityEvent onRewind = new UnityEvent();   // a backwards play reached the start
 
         Tween tween;
 
@@ -64,6 +65,7 @@ namespace DG.Tweening
             tween.autoKill = autoKill;
             tween.isRelative = isRelative;
             tween.onComplete = onComplete.Invoke;
+            tween.onRewind = onRewind.Invoke;
             tween.onKill = () => tween = null;
             if (!autoPlay) tween.Pause();
         }

@@ -34,7 +34,7 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal bool active = true, playing = true, playPending = true, backwards, started, complete, autoKill = true, isRelative;
         internal Sequence owner;
-        internal TweenCallback onStart, onPlay, onComplete, onKill;
+        internal TweenCallback onStart, onPlay, onComplete, onKill, onRewind;
 
         internal float Full { get { return loops < 0 ? float.PositiveInfinity : loops * duration; } }
 
@@ -92,7 +92,11 @@ namespace DG.Tweening
                 onComplete?.Invoke();
                 if (autoKill && owner == null) Kill();
             }
-            if (owner == null && backwards && to <= 0) playing = false;
+            if (owner == null && backwards && to <= 0)
+            {
+                playing = false;
+                if (from > 0) onRewind?.Invoke();
+            }
         }
 
         internal virtual void Kill()

@@ -47,7 +47,7 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             Debug.Log("FB login: not available here");
-            if (callback != null) callback(new Result());
+            Later(() => { if (callback != null) callback(new Result()); });
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
@@ -62,6 +62,20 @@ namespace Facebook.Unity
         {
             Debug.Log("FB app request \"" + message + "\": not available here");
             if (callback != null) callback(new Result());
+        }
+
+        // The SDK answers a login on a later frame, once the (here absent) login dialog has closed.
+        static void Later(System.Action act)
+        {
+            var go = new GameObject("FB login");
+            Object.DontDestroyOnLoad(go);
+            go.AddComponent<Answer>().act = act;
+        }
+
+        class Answer : MonoBehaviour
+        {
+            public System.Action act;
+            void Update() { Destroy(gameObject); act(); }
         }
 
         class Result : ILoginResult, IGraphResult, IAppRequestResult, IAppInviteResult
