@@ -1,5 +1,6 @@
 // Stands in for the Facebook SDK for Unity (Facebook.Unity). It initialises, nobody is ever logged in,
 // and every login, graph call or app request answers its callback with the error "not available here".
+// Init and login answer on a later frame, as the SDK does.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -36,8 +37,7 @@ namespace Facebook.Unity
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
         {
-            IsInitialized = true;
-            if (onInitComplete != null) onInitComplete();
+            Later.Run(() => { IsInitialized = true; if (onInitComplete != null) onInitComplete(); });
         }
 
         public static void ActivateApp() { }
@@ -47,7 +47,7 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             Debug.Log("FB login: not available here");
-            Later(() => { if (callback != null) callback(new Result()); });
+            Later.Run(() => { if (callback != null) callback(new Result()); });
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
@@ -62,20 +62,6 @@ namespace Facebook.Unity
         {
             Debug.Log("FB app request \"" + message + "\": not available here");
             if (callback != null) callback(new Result());
-        }
-
-        // The SDK answers a login on a later frame, once the (here absent) login dialog has closed.
-        static void Later(System.Action act)
-        {
-            var go = new GameObject("FB login");
-            Object.DontDestroyOnLoad(go);
-            go.AddComponent<Answer>().act = act;
-        }
-
-        class Answer : MonoBehaviour
-        {
-            public System.Action act;
-            void Update() { Destroy(gameObject); act(); }
         }
 
         class Result : ILoginResult, IGraphResult, IAppRequestResult, IAppInviteResult

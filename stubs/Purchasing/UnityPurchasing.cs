@@ -1,5 +1,5 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing). The store initialises at once with the products added,
-// each given a plain price in the order added; every purchase ends in OnPurchaseFailed, never ProcessPurchase.
+// each given a plain price in the order added; every purchase ends in OnPurchaseFailed on a later frame, never ProcessPurchase.
 using System;
 using System.Collections.Generic;
 
@@ -107,7 +107,7 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(Product product)
             {
                 Debug.Log("Purchase of " + product.definition.id + " (" + product.metadata.localizedPriceString + "): purchasing unavailable here");
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable);
+                Later.Run(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable));
             }
 
             public T GetExtension<T>() where T : IStoreExtension { return this is T t ? t : default(T); }
