@@ -116,7 +116,7 @@ public static class Kit
             foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly) continue;
+                if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly) continue;
                 if (f.FieldType.IsArray && f.FieldType.GetElementType() == typeof(Sprite))
                 {
                     var arr = f.GetValue(c) as Sprite[];
