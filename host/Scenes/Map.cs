@@ -230,15 +230,8 @@ public static partial class Scenes
             p.toggleLabelArr[i] = Kit.Text("toggleLabel" + (i + 1), tg.transform, labels[i]);
             tg.onValueChanged.AddPersistentListener(p, "ToggleBtnValueChange", tg);
         }
-        foreach (var tg in toggles)
-        {
-            var self = tg;
-            tg.onValueChanged.AddListener(on =>
-            {
-                if (on) foreach (var o in toggles) { if (o != self) o.isOn = false; }
-                else if (!toggles.Any(o => o.isOn)) self.isOn = true;
-            });
-        }
+        var group = p.gameObject.AddComponent<ToggleGroup>();
+        foreach (var tg in toggles) tg.group = group;
         Kit.Button("FriendsCloseBtn", t, p.gameObject, "SetActive", false);
 
         var my = Kit.Add<MyFriendsView>("MyFriendsView", t, false);

@@ -82,13 +82,26 @@ namespace UnityEngine.UI
         [System.Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
         public bool isOn
         {
             get { return m_IsOn; }
-            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                if (value && group != null)
+                    foreach (var other in group.GetComponentsInChildren<Toggle>(true))
+                        if (other != this && other.group == group) other.isOn = false;
+                onValueChanged.Invoke(value);
+            }
         }
-        public virtual void OnPointerClick(PointerEventData eventData) { if (AcceptClick(eventData)) isOn = !isOn; }
+        // In a group, a click on the toggle that is on leaves it on.
+        public virtual void OnPointerClick(PointerEventData eventData) { if (AcceptClick(eventData) && !(m_IsOn && group != null)) isOn = !isOn; }
     }
+
+    // Keeps one of its toggles on: a toggle that turns on turns the others of the group off.
+    public class ToggleGroup : UIBehaviour { }
 
     public class InputField : Selectable
     {
