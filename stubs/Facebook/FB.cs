@@ -1,6 +1,6 @@
 // Stands in for the Facebook SDK for Unity (Facebook.Unity). It initialises, nobody is ever logged in,
 // and every login, graph call or app request answers its callback with the error "not available here".
-// Init and login answer on a later frame, as the SDK does.
+// Init and login answer a little later, as the SDK does.
 using System.Collections.Generic;
 using UnityEngine;
 

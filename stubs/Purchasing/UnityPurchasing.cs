@@ -1,5 +1,5 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing). The store initialises at once with the products added,
-// each given a plain price in the order added; every purchase ends in OnPurchaseFailed on a later frame, never ProcessPurchase.
+// each given a plain price in the order added; every purchase ends in OnPurchaseFailed a little later, never ProcessPurchase.
 using System;
 using System.Collections.Generic;
 
