@@ -88,7 +88,8 @@ public class AskPlayerLifePanel : MonoBehaviour
 	/// </summary>
 	public void SendBtnClick()
 	{
-		// Sending needs at least one row to exist, but not a ticked one.
+		// Sending needs at least one row to exist; the notice shows and the panel closes even
+		// with none ticked.
 		if (friendCellList != null && friendCellList.Count > 0)
 		{
 			LocalizedString messageStr = "Request sent!";
@@ -99,13 +100,17 @@ public class AskPlayerLifePanel : MonoBehaviour
 			{
 				if (item.toggleBtn.isOn)
 				{
-					// Each ticked id is prefixed by a comma, so ids "a" and "b" give ",a,b"; with
-					// nothing ticked an empty string is sent.
+					// Each ticked id is prefixed by a comma, so ids "a" and "b" give ",a,b", and
+					// Remove(0, 1) below turns it into "a,b"; with nothing ticked nothing is sent.
 					string userId = "," + item.userId;
 					userIdStr += userId;
 				}
 			}
-			Helper.GD().SendLifeToFriend(userIdStr);
+			if (userIdStr.Length > 0)
+			{
+				userIdStr = userIdStr.Remove(0, 1);
+				Helper.GD().SendLifeToFriend(userIdStr);
+			}
 			this.gameObject.SetActive(false);
 		}
 	}

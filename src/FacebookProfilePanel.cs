@@ -25,7 +25,7 @@ public class FacebookProfilePanel : MonoBehaviour {
         Helper.GS().GetCurrentPlayerLeaderboardInfo(LevelLeaderBoardCallback);
         avatar.RefreshAvatarSp();
         int sumStarNum =0;
-        for (int i = 1; i < Helper.GD()._levelDataList.item.Count;i++)
+        for (int i = 1; i <= Helper.GD()._levelDataList.item.Count;i++)
         {
 			var star = Helper.SV ().GetStarData (i);
 			if (star != -1) {

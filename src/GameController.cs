@@ -598,7 +598,8 @@ public class GameController : MonoBehaviour
 
     void InitBlock(LevelUnitData selectedLvdata, bool isAddRandomBlock)
     {
-        for (int row = selectedLvdata.maxRowAndColumn.row; row >= 1; row--)
+        // Bottom row first: the no-match roll skips blocks with nothing under them yet (isOnAir).
+        for (int row = 1; row <= selectedLvdata.maxRowAndColumn.row; row++)
         {
             for (int column = 1; column < selectedLvdata.maxRowAndColumn.column + 1; column++)
             {
@@ -1436,7 +1437,7 @@ public class GameController : MonoBehaviour
 
             for (int i = 0; i < dropNum; i++)
             {
-                int randCol = UnityEngine.Random.Range(0, GameData.SD().maxRowAndColumn.column + 1);
+                int randCol = UnityEngine.Random.Range(1, GameData.SD().maxRowAndColumn.column + 1);
                 int tileRow = -1;   //first row of tile col
                 int blockRow = -2;  //first row of block binafter tile
                 int diff = 0;

@@ -418,7 +418,7 @@ public class GameData : MonoBehaviour
             if (gameSaveData.liveCountDownTime >= LIFE_REFILL_TIME)
             {
                 int refillNum = (int)gameSaveData.liveCountDownTime / LIFE_REFILL_TIME;
-                LifeNum += refillNum;
+                LifeNum = Mathf.Min(gameSaveData.lifeNum + refillNum, MAX_LIFE_NUM);
                 if (gameSaveData.lifeNum < MAX_LIFE_NUM)
                 {
                     gameSaveData.liveCountDownTime = gameSaveData.liveCountDownTime % LIFE_REFILL_TIME;

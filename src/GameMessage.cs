@@ -22,12 +22,17 @@ public class GameMessage
     }
 
     // Fills this message from the event argument: a GameMessage, a JSON text or any object of the same shape.
+    // No gifts (none sent or an empty list) leaves Gifts null, as MessagePanel reads it.
     public void ToObject(object arg)
     {
         Gifts = null;
         if (arg != null)
         {
             JsonConvert.PopulateObject(arg as string ?? JsonConvert.SerializeObject(arg), this);
+        }
+        if (Gifts != null && Gifts.Count == 0)
+        {
+            Gifts = null;
         }
     }
 }

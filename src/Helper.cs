@@ -100,7 +100,7 @@ public class Helper
     public static int GetPlayerTotalStarsNumber()
     {
         int result = 0;
-        for (int i = 1; i < GD()._levelDataList.item.Count; i++)
+        for (int i = 1; i <= GD()._levelDataList.item.Count; i++)
         {
             var star = SV().GetStarData(i);
             if (star != -1)
@@ -118,7 +118,7 @@ public class Helper
     public static int GetPlayerLevelProgress()
     {
         int result = 0;
-        for (int i = 1; i < GD()._levelDataList.item.Count; i++)
+        for (int i = 1; i <= GD()._levelDataList.item.Count; i++)
         {
             var star = SV().GetStarData(i);
             if (star != -1)

@@ -20,9 +20,8 @@ public class OutOfMovePanel : MonoBehaviour
     public GameObject chatBubble;
     public GameObject dim;
     /// <summary>
-    /// Starts false and is set on the first give-up click. Nothing in this class clears it again,
-    /// so every later give-up click goes straight to the failure branch, even after the panel is
-    /// re-enabled.
+    /// Set on the first give-up click and cleared each time the panel opens, so every opening asks
+    /// once more before the level fails.
     /// </summary>
     private bool isNotFirstClickGiveUp;
     public GameObject playOnBtn;
@@ -54,6 +53,7 @@ public class OutOfMovePanel : MonoBehaviour
 
     private void OnEnable()
     {
+        isNotFirstClickGiveUp = false;
         GetComponent<DOTweenAnimation>().DORestartById("open");
         Helper.GD().audioSourcePlayer.PlayWithName("Lose1");
         // The share button replaces the coin button only when isChinese is true and

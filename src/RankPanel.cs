@@ -60,12 +60,9 @@ public class RankPanel : MonoBehaviour
         if (this != null && this.enabled && dataList.Count() > 0)
         {
             isGetData = true;
-            var index = 0;
             foreach (var data in dataList)
             {
-                // index counts from 1 and becomes the rank shown in the cell, so badges follow the
-                // order of dataList. The parsed "rank" value is not passed on.
-                index++;
+                // The entry's own "rank" is the rank shown in the cell and picks its badge.
                 var container = data as Dictionary<string, object>;
                 // "rank", "userName", "LVNumber", "country", "externalIds" and "userId" are read
                 // without a key check. A missing key throws, and int.Parse throws on a non-numeric
@@ -107,7 +104,7 @@ public class RankPanel : MonoBehaviour
                 
                 var rankCell = Instantiate(rankCellPrefab, rankContainer.transform) as RankCell;
                 
-                rankCell.InitCell(userName, LVLNum, country, fbId, userId, index, wechatImg, avatarId);
+                rankCell.InitCell(userName, LVLNum, country, fbId, userId, rank, wechatImg, avatarId);
             }
         }
     }

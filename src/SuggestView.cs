@@ -82,7 +82,8 @@ public class SuggestView : MonoBehaviour
 						cell.countryTx.text = country;
 
 						string avatarID = Helper.CheckAndGetStr("AvatarId", data);
-						if (avatarIdStr.Length > 0)
+						// The name's avatar id (or "0") only stands in for a missing server AvatarId.
+						if (avatarID.Length == 0)
 						{
 							avatarID = avatarIdStr;
 						}
@@ -121,14 +122,14 @@ public class SuggestView : MonoBehaviour
 			string userIdsStr = string.Empty;
 			foreach(var cell in suggestCellList)
 			{
-				if (cell.ToggleButton.isOn)
+				if (cell.ToggleButton.isOn && cell.ToggleButton.gameObject.activeSelf)
 				{
 					string userId = cell.userId;
 					// Each ticked id is added with a leading comma; for ids 7 and 9 this gives
 					// ",7,9", and Remove(0, 1) below turns it into "7,9".
 					userIdsStr += "," + userId; 
-					// Rows already sent show the sent label and lose their toggle, so later
-					// check-all or add clicks leave them out.
+					// Rows already sent show the sent label and lose their toggle; the hidden
+					// toggle stays on (check-all sets it too), so the test above leaves them out.
 					cell.requestSentTx.gameObject.SetActive(true);
 					cell.ToggleButton.gameObject.SetActive(false);
 				}

@@ -156,6 +156,8 @@ public static partial class Scenes
         uc.addMoveEffect = AddMoves(canvas);
         uc.howToPanel = HowToPlay(canvas, uc);
         uc.playerGuide = Guide(canvas, boosterBtns);
+        Kit.Button("TestBtnHammer", canvas, uc, "TestBtnClickHammer");
+        Kit.Button("TestBtn", canvas, cm, "TestButtonClick");
         Kit.Fill(uc);
         GameHost.BoardView = BoardView;
     }

@@ -71,7 +71,8 @@ public static partial class Scenes
     static void MakeBlock(GameObject go, bool coverActive)
     {
         go.tag = "Block";
-        go.AddComponent<BoxCollider2D>();
+        // The collider fills the cell, so the board has no untappable strips between blocks.
+        go.AddComponent<BoxCollider2D>().size = new Vector2(GameData.blockSize.width, GameData.blockSize.height);
         var b = go.AddComponent<Block>();
         b._sprite = Kit.Ui("Sprite", go.transform);
         b._sprite.AddComponent<SpriteRenderer>();
@@ -141,7 +142,8 @@ public static partial class Scenes
     }
 
     // The board as a grid of letters: A-G colours (lower case: the falling group), 1-5 cookies, S stone,
-    // $ & collect goals, ~ ice, ^ leaves, ! mystery, # no tile; a mark after a letter: o boom, * star, + cross.
+    // $ & collect goals, ~ ice, ^ leaves, ! mystery, # no tile; a mark after a letter: o boom, * star, + cross,
+    // ( bubble, [ double bubble, % choco cover; _ where the falling group will land (magic candy).
     static string BoardView()
     {
         var gd = GameData.Instance;
@@ -160,10 +162,20 @@ public static partial class Scenes
             string c = Cell(b);
             grid[p.row, p.column] = g == gc.nextGroup && b.blockIsInGroup ? c.ToLowerInvariant() : c;
         }
+        // The magic candy's ghost of the falling group marks where it will land.
+        var ghost = gc.nextGroup.ghostGroup;
+        if (ghost != null && ghost.gameObject.activeInHierarchy)
+            foreach (Transform t in ghost.transform)
+            {
+                var p = gc.getBlockPosByRealPos(t.position);
+                if (InGrid(p, rows, cols) && grid[p.row, p.column] == null) grid[p.row, p.column] = "_ ";
+            }
         var sb = new StringBuilder();
         sb.AppendFormat("board {0}x{1}  moves {2}  score {3}  state {4}\n", cols, rows, gc.CurrentPlayerMoveNum, gc.CurrentPlayerScore, gd.gamePlayState);
         bool kept = gc.stayGroup != null && gc.stayGroup.gameObject.activeSelf && gc.stayGroup.GetComponentInChildren<SpriteRenderer>().enabled;
         sb.AppendFormat("next {0}  keep {1}\n", Mini(gc, gc.previewGroup), kept ? Mini(gc, gc.stayGroup) : "--");
+        Vector2 cell = gc.transform.TransformPoint(GameController.getBlockRealPosByPos(1, 1));
+        sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "cells: column 1 at x {0:0.00}, row 1 at y {1:0.00}, {2:0.00} apart\n", cell.x, cell.y, GameData.blockSize.width);
         for (int r = rows + 2; r >= 1; r--)
         {
             if (r == rows) sb.Append("   +" + new string('-', cols * 2) + "\n");
@@ -180,7 +192,9 @@ public static partial class Scenes
     {
         const string letters = "ABCDEFG123S$&?..~^45!";
         int t = (int)b.Type;
-        char mark = b.BlockCount >= 6 ? '+' : b.BlockCount == 5 ? '*' : b.BlockCount == 4 ? 'o' : ' ';
+        var ice = b.BlockIceType;
+        char mark = b.BlockCount >= 6 ? '+' : b.BlockCount == 5 ? '*' : b.BlockCount == 4 ? 'o'
+            : ice == IceType.coverBubble ? '(' : ice == IceType.coverDoubleBubble ? '[' : ice == IceType.coverChoco ? '%' : ' ';
         return (t < letters.Length ? letters[t] : '?') + mark.ToString();
     }
 

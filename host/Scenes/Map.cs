@@ -239,13 +239,17 @@ public static partial class Scenes
         my.loadingIcon = Kit.Text("loadingIcon", my.transform, "Loading...").gameObject;
         my.friendCellList = new List<FriendCell>();
         var scroll = Kit.Add<ScrollRect>("friendsScroll", my.transform);
+        // The content's top sits at y 785.5 (OnDisable puts it back there); its rows stack down from it.
+        scroll.transform.localPosition = new Vector3(0, -385.5f, 0);
         my.scrollContent = Kit.Ui("scrollContent", scroll.transform);
+        my.scrollContent.transform.localPosition = new Vector3(0, 785.5f, 0);
+        my.scrollContent.AddComponent<VerticalLayoutGroup>();
         scroll.content = (RectTransform)my.scrollContent.transform;
         // The cell template is an inactive object in the list, so it can point at the list's ScrollRect.
         var f = my.friendCellPrefabs = Kit.Add<FriendCell>("FriendCell", my.scrollContent.transform, false);
         f.scrollRect = scroll;
         f.boxCollider = f.gameObject.AddComponent<BoxCollider2D>();
-        f.boxCollider.size = new Vector2(600, 150);
+        f.boxCollider.size = ((RectTransform)f.transform).sizeDelta = new Vector2(600, 150);
         f.badgeArr = MapBadges(f.transform);
         f.cellContainer = Kit.Ui("cellContainer", f.transform);
         var cc = f.cellContainer.transform;

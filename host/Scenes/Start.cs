@@ -59,6 +59,7 @@ public static partial class Scenes
         ui.localNameChangePanel = LocalNamePanel(canvas, gd);
         ui.facebookprofilePanel = ProfilePanel(canvas, ui).gameObject;
         ui.facebookConnectPanel = ConnectPanel(canvas);
+        Kit.Button("TestBtn", canvas, ui, "TestBtnClick");
     }
 
     static GameObject Off(Component c)

@@ -86,7 +86,8 @@ namespace GameSparks
             switch (key)
             {
                 case "GetFriendsList":
-                    r["friendsList"] = new JArray(Friends().Select(p => { var row = Row(p); row["isFacebook"] = p["fb"] != null ? "1" : "0"; return row; }));
+                    // The player's own row comes with the friends, as the client expects (it marks and skips it).
+                    r["friendsList"] = new JArray(Friends().Append(acc).Select(p => { var row = Row(p); row["isFacebook"] = p["fb"] != null ? "1" : "0"; return row; }));
                     break;
                 case "GetSuggestFriends": r["suggestList"] = new JArray(Ids(Data["suggestions"]).Select(Player).Where(p => p != null).Select(Row)); break;
                 case "SearchFriendRequest": r["SearchResult"] = new JArray(All().Where(p => (long?)p["idNumber"] == a.GetLong("UserIdNumber")).Select(Row)); break;

@@ -1,5 +1,5 @@
 // Stands in for ShareSDK for Unity (cn.sharesdk.unity3d). There is no WeChat here: authorising, user info
-// and sharing answer their handler with ResponseState.Fail on a later frame, never Success.
+// and sharing answer their handler with ResponseState.Fail a little later (as WeChat answers), never Success.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -54,7 +54,7 @@ namespace cn.sharesdk.unity3d
 
         IEnumerator FailLater(int reqID, Func<EventHandler> handler, PlatformType type, string what)
         {
-            yield return null;
+            yield return new WaitForSecondsRealtime(0.5f);
             Debug.Log("ShareSDK " + type + " " + what + ": not available here");
             EventHandler h = handler();
             if (h != null)

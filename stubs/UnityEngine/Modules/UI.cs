@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.UI (Graphic, Text, Image, RawImage, Selectable, Button, Toggle, InputField,
-// ScrollRect, CanvasScaler, GraphicRaycaster, Shadow, Outline) and UnityEngine.Canvas. They keep what
+// ScrollRect, VerticalLayoutGroup, CanvasScaler, GraphicRaycaster, Shadow, Outline) and UnityEngine.Canvas. They keep what
 // is set on them; Button and Toggle react to a pointer click.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -116,6 +116,23 @@ namespace UnityEngine.UI
     {
         public RectTransform content;
         public bool horizontal = true, vertical = true;
+    }
+
+    // Stacks its active children top-down by their heights (sizeDelta.y), every frame as Unity re-lays out.
+    public class VerticalLayoutGroup : UIBehaviour
+    {
+        public float spacing;
+        void LateUpdate()
+        {
+            float y = 0;
+            foreach (Transform c in transform)
+            {
+                if (!c.gameObject.activeSelf) continue;
+                float h = c is RectTransform r ? r.sizeDelta.y : 0;
+                c.localPosition = new Vector3(c.localPosition.x, y - h / 2, c.localPosition.z);
+                y -= h + spacing;
+            }
+        }
     }
 
     public class CanvasScaler : UIBehaviour
