@@ -97,7 +97,7 @@ public class GameController : MonoBehaviour
     }
 
     int _currentPlayerMoveNum = 50;
-    int _currentPlayerScore = 50;
+    int _currentPlayerScore = 0;
 
     internal void TestButtonClick()
     {
@@ -184,6 +184,7 @@ public class GameController : MonoBehaviour
 
         CurrentPlayerMoveNum = GameData.SD().levelMoveNum;
         _threeStarNum = GameData.SD().levelMoveNum * GameData.SD().starFactor;
+        GameData.Instance._currentStarNum = 0;   // the stars lit in this level only, not the last level's
         LevelNumTxt = GameData.Instance.SelectedLevelNum;
         GroupPreviewPositionFromLevelData = new Vector2(0.1f, GameData.SD().maxRowAndColumn.row * GameData.blockSize.height + 0.12f);
         GroupStartPositionFormLevelData = new Vector2(GameData.blockSize.width * ((GameData.SD().maxRowAndColumn.column - 2) / 2), GameData.SD().maxRowAndColumn.row * GameData.blockSize.height);

@@ -1060,10 +1060,12 @@ public class UIController : MonoBehaviour
 
 
                     }
-                    else
+                    else if (Helper.GD().currentUsingBoosterCommand != null)//only a booster still waiting for its tap can be cancelled (not the running +moves)
                     {
                         //取消道具方法
                         BoosterFinish(boosterBtn);
+                        //a null target also drops a first switch pick, so the next switch starts afresh
+                        if (boosterBtn.boosterType == BoosterType.BoosterType_Switch) Helper.GC().BoosterEffect(boosterBtn.boosterType);
                         Helper.GD().SetBoosterNumByType(boosterBtn.boosterType, int.Parse(boosterBtn.itemNumTx.text) + 1);
 
                         Helper.GD().gamePlayState = GamePlayState.GamePlayNormal;

@@ -307,9 +307,8 @@ public class StartAndMapTests
         Do(h, "click SpinBtn", "wait 0.2");
         Sees(h, "SpinWheelBtn");
         Do(h, "click SpinWheelBtn", "wait 6");
-        string prize = Kit.Find<UnityEngine.UI.Text>("prizeName").text;
-        int type = Array.IndexOf(Helper.GD().boosterNameStrArr, prize);
-        Assert.Equal(1, Booster((BoosterType)type));
+        int type = Array.IndexOf(Helper.GD().boosterNameStrArr, Kit.Find<UnityEngine.UI.Text>("prizeName").text);
+        Assert.Equal(1, Booster((BoosterType)type)); // the sector's booster, locked before
         Assert.False(Helper.GD().isSpinWheelEnable);
         Do(h, "click ClaimPrizeBtn", "click SpinCloseBtn", "click SpinBtn", "wait 0.2");
         Misses(h, "SpinWheelBtn");
@@ -337,9 +336,7 @@ public class StartAndMapTests
         Assert.Contains("OpenURL: market://details?id=com.example.newgame", Printed(() => h.Run("click NewGameGetBtn")));
         h.Run("click NewGameCloseBtn");
         h.Quit();
-        h = Boot(dir);
-        Do(h, "click englishPlayBtn", "wait 2");
-        Misses(h, "NewGamePromoteIcon");
+        Misses(Map(dir: dir), "NewGamePromoteIcon");
     }
 
     [Fact]
