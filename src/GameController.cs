@@ -61,7 +61,11 @@ public class GameController : MonoBehaviour
                 Action tpWork = () => {
                     Action work = () =>
                     {
-                        if (Helper.GD().gamePlayState == GamePlayState.PendingLevelFailed)
+                        if (Helper.GD().gamePlayState == GamePlayState.PendingLevelFailed && Helper.SD().type == LevelType.TargetSore && CurrentPlayerScore >= GameData.SD().targetScore)
+                        {
+                            SwitchToGameCompleteState();
+                        }
+                        else if (Helper.GD().gamePlayState == GamePlayState.PendingLevelFailed)
                         {
                             Helper.GD().gamePlayState = GamePlayState.Pause;
                             Helper.UC().ShowOutOfMovePanel();

@@ -1,6 +1,6 @@
 /*
  * The level map: one MapLevel per level of GameData's level list, laid out under content. Level 1 is always
- * open and level n opens once level n-1 has a star. Stars are kept through the static progress manager,
+ * open and level n opens once level n-1 is cleared (0 to 3 stars recorded; -1 is never played). Stars are kept through the static progress manager,
  * which stores them in the save data, so CompleteLevel works from the Level scene too.
  */
 using System;
@@ -68,7 +68,7 @@ public class LevelsMap : MonoBehaviour
     {
         for (int i = 1; i <= mapLevels.Count; i++)
         {
-            bool isLocked = i > 1 && _mapProgressManager.LoadLevelStarsCount(i - 1) == 0;
+            bool isLocked = i > 1 && _mapProgressManager.LoadLevelStarsCount(i - 1) < 0;
             if (!isLocked)
             {
                 lastUnlockedNumber = i;
@@ -105,7 +105,7 @@ public class LevelsMap : MonoBehaviour
 
     public static void CompleteLevel(int number, int starsCount)
     {
-        if (starsCount < 1 || starsCount > 3)
+        if (starsCount < 0 || starsCount > 3)
         {
             Debug.LogWarning("CompleteLevel: level " + number + " with " + starsCount + " stars is ignored");
             return;
@@ -140,13 +140,13 @@ public class LevelReachedEventArgs : EventArgs
 }
 
 /// <summary>
-/// Keeps the map's stars in GameSaveData.starData; a level never played (-1 there) has 0 stars.
+/// Keeps the map's stars in GameSaveData.starData; a level never played has -1.
 /// </summary>
 public class SaveDataMapProgressManager : IMapProgressManager
 {
     public int LoadLevelStarsCount(int level)
     {
-        return Mathf.Max(0, Helper.SV().GetStarData(level));
+        return Helper.SV().GetStarData(level);
     }
 
     public void SaveLevelStarsCount(int level, int starsCount)

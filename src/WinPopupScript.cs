@@ -33,7 +33,7 @@ public class WinPopupScript : MonoBehaviour
                 shareBtn.SetActive(true);
             }
             Helper.GD().isMapCharacterWalk = true;
-            Helper.GS().UploadTotalLevelLeaderboard(Helper.GD().SelectedLevelNum, null);
+            Helper.DE(() => Helper.SV().GetStarData(Helper.GD().SelectedLevelNum) != -1, () => Helper.GS().UploadTotalLevelLeaderboard(Helper.GD().SelectedLevelNum, null));
         }
         else
         {

@@ -203,36 +203,58 @@ public class LevelPlayTests
         var h = Open(3, 2);
         Helper.SV().SetStarData(2, 3); // levels 1 and 2 won before
         h.Tap(0, 0);
+        // Mended: a first win before the first star lit recorded nothing, so the next level stayed locked.
         Goals("3", "0");
+        GC.CurrentPlayerMoveNum = 1; // done with the last move: no happy time
         Play(h, "ld");
-        Assert.Contains("HappyTime: Happy Time!", WaitFor(h, "state InHappyTime"));
-        Assert.Matches(@"[A-G]\+", Cells(WaitFor(h, "moves 15"))); // moves left become Cross blocks
-        string s = WaitFor(h, "WinLevel: Level 03", 60);
-        Assert.Contains("ResultScoreNum: " + GC.CurrentPlayerScore, s);
-        Assert.Equal(GC.CurrentPlayerScore, Helper.SV().GetHighScore(3));
-        Assert.Equal((3, 3), (GD._currentStarNum, Helper.SV().GetStarData(3)));
-        Assert.NotNull(Kit.Find<Image>("WinStar3"));
-        h.Click("NextBigBtn"); // a first clear: to the map, where level 4 opens
+        string s = WaitFor(h, "WinLevel: Level 03", 30);
+        Assert.Contains("ResultScoreNum: 270", s);
+        Assert.Contains("NextBigBtn", s); // a first clear
+        Assert.Equal((0, 0), (GD._currentStarNum, Helper.SV().GetStarData(3)));
+        Assert.Null(Kit.Find<Image>("WinStar1"));
+        h.Click("NextBigBtn"); // to the map, where level 4 opens
         Assert.Contains("levelNumTx: 4", WaitFor(h, "PopupCloseBtn"));
+        Assert.False(Kit.Find<MapLevel>("Level4").IsLocked);
         h.Click("PopupCloseBtn");
         h.Wait(3);
         h.Click("Level3");
         h.Click("PlayBtn");
         h.Wait(10);
+        Goals("3", "0");
+        Play(h, "ttd"); // three A
+        Assert.Contains("state InHappyTime", WaitFor(h, "HappyTime: Happy Time!"));
+        Assert.Matches(@"[A-G]\+", Cells(WaitFor(h, "moves 15"))); // moves left become Cross blocks
+        s = WaitFor(h, "WinLevel: Level 03", 60);
+        Assert.Contains("RepeatBtn, NextBtn", s); // no longer a first clear
+        Assert.Contains("ResultScoreNum: " + GC.CurrentPlayerScore, s);
+        Assert.Equal(GC.CurrentPlayerScore, Helper.SV().GetHighScore(3));
+        Assert.Equal((3, 3), (GD._currentStarNum, Helper.SV().GetStarData(3)));
+        Assert.NotNull(Kit.Find<Image>("WinStar3"));
+        h.Click("RepeatBtn");
+        h.Click("PlayBtn");
+        h.Wait(10);
         // Mended: _currentStarNum kept the last win's stars for a win before the first star lit.
         Goals("3", "0");
-        GC.CurrentPlayerMoveNum = 1; // done with the last move: no happy time
-        Play(h, "d");
-        Assert.Contains("ResultScoreNum: 270", WaitFor(h, "WinLevel", 30));
-        Assert.Equal(0, GD._currentStarNum);
+        GC.CurrentPlayerMoveNum = 1;
+        Play(h, "rd"); // four A
+        Assert.Contains("ResultScoreNum: 360", WaitFor(h, "WinLevel", 30));
+        Assert.Equal((0, 3), (GD._currentStarNum, Helper.SV().GetStarData(3))); // the best is kept
         Assert.Null(Kit.Find<Image>("WinStar1"));
     }
 
     [Fact]
     public void Job10_OutOfMoves()
     {
+        // Mended: a last landing whose clear reached the target was checked before the clear scored.
         var h = Open(2, 0);
-        GC.CurrentPlayerMoveNum = 1; // long play: the last move left
+        GC.CurrentPlayerScore = 940; // long play: 60 short of the target, the last move left
+        GC.CurrentPlayerMoveNum = 1;
+        Play(h, "d"); // B B B cleared: 1000
+        Assert.Contains("state InHappyTime", WaitFor(h, "HappyTime: Happy Time!"));
+        Assert.Contains("ResultScoreNum: 1000", WaitFor(h, "WinLevel", 30));
+        Assert.Equal((1, 1), (GD._currentStarNum, Helper.SV().GetStarData(2)));
+        h = Open(2, 0);
+        GC.CurrentPlayerMoveNum = 1; // the last move left, the target far off
         Play(h, "d");
         Assert.Contains("OutOfMovesTitle", WaitFor(h, "GiveUpBtn"));
         h.Click("GiveUpBtn"); // asks once more

@@ -245,7 +245,8 @@ public class OnlineTests : IDisposable
         host.Drag(0, 3, 0, -3); // the last move
         host.Wait(15);
         Assert.Contains("WinPopupScript", string.Join(",", Kit.All().SelectMany(g => g.GetComponents<MonoBehaviour>()).Select(m => m.GetType().Name)));
-        Assert.Equal(new[] { "[GS] LogEventRequest TotalLV {\"LVNumber\":1,\"totalStars\":0}" }, GS("TotalLV"));
+        Assert.Equal(1, Helper.SV().GetStarData(1));
+        Assert.Equal(new[] { "[GS] LogEventRequest TotalLV {\"LVNumber\":1,\"totalStars\":1}" }, GS("TotalLV")); // mended: sent before the stars were saved
         Assert.Equal(new[] { "[GS] LogEventRequest CurrentLvScoreEvent {\"Score\":" + Helper.SV().GetHighScore(1) + ",\"Level\":1}" }, GS("CurrentLvScoreEvent"));
     }
 
