@@ -255,8 +255,13 @@ public class BoosterTests
         string coming = Regex.Match(s, @"next (\S+)").Groups[1].Value;
         h.Drag(0, 2, 0, -3);
         h.Wait(2);
+        int moves = Num(h.Show(), @"moves (\d+)");
+        Assert.Equal(Num(h.Show(), @"board \d+x(\d+)"), Top());  // the new group is still in the top row
         TapOn(h, "KeepPanel(Clone)");                        // a later group swaps with the kept one
-        Assert.Contains("keep " + coming + "\n", h.Show());
+        s = h.Show();
+        Assert.Contains("keep " + coming + "\n", s);
+        Assert.Matches("[a-g]", string.Concat(Rows(s).Values));  // the group swapped back falls as a group
+        Assert.Equal(moves, Num(s, @"moves (\d+)"));         // and costs no move
     }
 
     [Fact]

@@ -11,6 +11,8 @@
 //                                        creation order; Start comes with the next frame.
 //   Engine.Step()                        one frame: Start, Invoke, Update, coroutines, IFrameTick, LateUpdate,
 //                                        OnBecameVisible/Invisible, OnGUI, WaitForEndOfFrame, destroys, scene load.
+//                                        Update, LateUpdate and OnGUI go to the behaviours enabled when the pass
+//                                        starts: one enabled during Update gets this LateUpdate, its Update next frame.
 //   Engine.Run(seconds)                  steps frames covering that much unscaled time.
 //   Engine.FrameStep                     seconds per frame (default 1/30).
 //   Engine.Pause(paused)                 OnApplicationFocus/OnApplicationPause as a phone sends them.

@@ -117,13 +117,17 @@ namespace UnityEngine
                     foreach (var c in go.m_Components.ToArray()) yield return c;
         }
 
+        // A pass reaches the behaviours enabled when it starts; one enabled during it waits for the next frame.
         static void SendAll(string message)
         {
+            var due = new List<MonoBehaviour>();
             foreach (var c in LiveComponents())
+                if (c is MonoBehaviour mb && mb.m_Started && mb.m_OnEnabled && !mb.m_Destroyed) due.Add(mb);
+            foreach (var mb in due)
             {
-                if (!(c is MonoBehaviour mb) || !mb.m_Started || !mb.m_OnEnabled || mb.m_Destroyed) continue;
-                var m = FindMethod(c.GetType(), message, 0);
-                if (m != null && c.m_GameObject.IsRunning) Call(mb, m, null);
+                if (!mb.m_OnEnabled || mb.m_Destroyed) continue;
+                var m = FindMethod(mb.GetType(), message, 0);
+                if (m != null && mb.m_GameObject.IsRunning) Call(mb, m, null);
             }
         }
 
