@@ -1,5 +1,5 @@
-// The host: plays Unity's part. It registers the scene builders, loads "Start", runs frames and carries
-// out the typed commands (click, type, tap, drag, wait, show, quit).
+// The host: plays Unity's part and the device's. It sets the device's language, registers the scene builders,
+// loads "Start", runs frames and carries out the typed commands (click, type, tap, drag, wait, clip, show, quit).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -13,9 +13,10 @@ public class GameHost
 {
     public static Func<string> BoardView;
 
-    public GameHost(string saveDir = null, int seed = 0)
+    public GameHost(string saveDir = null, int seed = 0, string lang = "English")
     {
         Engine.Reset(saveDir, true);
+        I2.Loc.LocalizationManager.CurrentLanguage = lang;
         UnityEngine.Random.InitState(seed);
         Scenes.Register();
         Engine.LoadScene("Start");
@@ -35,6 +36,7 @@ public class GameHost
             case "tap": Tap(float.Parse(parts[1], inv), float.Parse(parts[2], inv)); break;
             case "drag": Drag(float.Parse(parts[1], inv), float.Parse(parts[2], inv), float.Parse(parts[3], inv), float.Parse(parts[4], inv)); break;
             case "wait": Wait(float.Parse(parts[1], inv)); break;
+            case "clip": GUIUtility.systemCopyBuffer = string.Join(" ", parts.Skip(1)); break;
             case "show": Console.Write(Show()); break;
             case "quit": Quit(); return false;
             default: Console.WriteLine("unknown command: " + parts[0]); break;

@@ -1,4 +1,4 @@
-// The start: `dotnet run --project host -- [--save DIR] [--seed N]`, then one command a line on standard input.
+// The start: `dotnet run --project host -- [--save DIR] [--seed N] [--lang NAME]`, then one command a line on standard input.
 using System;
 
 public static class Program
@@ -7,12 +7,14 @@ public static class Program
     {
         string save = null;
         int seed = 0;
+        string lang = "English";
         for (int i = 0; i + 1 < args.Length; i++)
         {
             if (args[i] == "--save") save = System.IO.Path.GetFullPath(args[++i]);
             else if (args[i] == "--seed") seed = int.Parse(args[++i]);
+            else if (args[i] == "--lang") lang = args[++i];
         }
-        var host = new GameHost(save, seed);
+        var host = new GameHost(save, seed, lang);
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -12,9 +12,6 @@ public static class EventDispatcher
 
     private static Dictionary<string, Delegate> listeners = new Dictionary<string, Delegate>();
 
-    // A new world (UnityEngine.Engine.Reset) starts with no listeners, as a fresh app does.
-    static EventDispatcher() { UnityEngine.Engine.Resetting += () => listeners.Clear(); }
-
     public static void AddEventListener<T>(string key, Action<T> listener)
     {
         Delegate d;

@@ -1,7 +1,9 @@
-// The clipboard. Its board keeps the text in memory; the host plays the system clipboard.
+using UnityEngine;
+
+// The clipboard. Its board is the device's clipboard, which Unity offers as GUIUtility.systemCopyBuffer.
 public static class UniClipboard
 {
-    private static IBoard board = new MemoryBoard();
+    private static IBoard board = new SystemBoard();
 
     public static void SetText(string str)
     {
@@ -14,17 +16,15 @@ public static class UniClipboard
     }
 }
 
-internal class MemoryBoard : IBoard
+internal class SystemBoard : IBoard
 {
-    private string text = string.Empty;
-
     public void SetText(string str)
     {
-        text = str;
+        GUIUtility.systemCopyBuffer = str;
     }
 
     public string GetText()
     {
-        return text;
+        return GUIUtility.systemCopyBuffer;
     }
 }

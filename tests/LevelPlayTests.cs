@@ -14,13 +14,13 @@ public class LevelPlayTests
     static string NewDir() => Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
 
     // Opens a level from the start command with PlayerPrefs "LevelTestNum", as GameData.Awake offers.
-    static GameHost Open(int level, int seed = 1, float wait = 9f, string dir = null)
+    static GameHost Open(int level, int seed = 1, float wait = 9f, string dir = null, string lang = "English")
     {
         Directory.CreateDirectory(dir = dir ?? NewDir());
         Engine.Reset(dir);
         PlayerPrefs.SetInt("LevelTestNum", level);
         PlayerPrefs.Save();
-        var h = new GameHost(dir, seed);
+        var h = new GameHost(dir, seed, lang);
         h.Wait(wait);
         return h;
     }
@@ -209,6 +209,8 @@ public class LevelPlayTests
         Play(h, "ld");
         string s = WaitFor(h, "WinLevel: Level 03", 30);
         Assert.Contains("ResultScoreNum: 270", s);
+        Assert.Contains("Level: Level 3\n", s); // the top bar; and the panel's LevelNum
+        Assert.Contains("LevelNum: Level 3", s);
         Assert.Contains("NextBigBtn", s); // a first clear
         Assert.Equal((0, 0), (GD._currentStarNum, Helper.SV().GetStarData(3)));
         Assert.Null(Kit.Find<Image>("WinStar1"));
@@ -276,6 +278,14 @@ public class LevelPlayTests
         string s = WaitFor(h, "ResultScoreNum");
         Assert.Contains("ResultScoreNum: " + GC.CurrentPlayerScore, s);
         Assert.Contains("state LevelFailed", s);
+        Assert.Contains("LevelNum: Level 2", s);
+        h = Open(2, 0, lang: "Chinese (Simplified)"); // a Chinese device: the share button instead of coins
+        GC.CurrentPlayerMoveNum = 1;
+        Play(h, "d");
+        WaitFor(h, "ShareAndPlayOnBtn");
+        Assert.Null(h.Click("ShareAndPlayOnBtn"));
+        Assert.Contains("分享失败", WaitFor(h, "messageTx"));
+        Assert.Contains("moves 0", h.Show());
     }
 
     [Fact]
@@ -309,15 +319,10 @@ public class LevelPlayTests
         Win(h);
         h.Click("NextBtn");
         Assert.Contains("levelNumTx: 3", h.Show());
-        I2.Loc.LocalizationManager.CurrentLanguage = "Chinese (Simplified)";
-        try
-        {
-            h = Open(2, 0);
-            Assert.Contains("NextBtn, ShareBtn", Win(h)); // a first clear
-            h.Click("ShareBtn");
-            Assert.Contains("分享失败", WaitFor(h, "messageTx"));
-        }
-        finally { I2.Loc.LocalizationManager.CurrentLanguage = "English"; }
+        h = Open(2, 0, lang: "Chinese (Simplified)"); // a Chinese device
+        Assert.Contains("NextBtn, ShareBtn", Win(h)); // a first clear
+        h.Click("ShareBtn");
+        Assert.Contains("分享失败", WaitFor(h, "messageTx"));
     }
 
     [Fact]

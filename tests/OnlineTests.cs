@@ -46,12 +46,12 @@ public class OnlineTests : IDisposable
     }
 
     // A first start (saved), then a second start whose Play opens the map.
-    void Map()
+    void Map(string lang = "English")
     {
-        new GameHost(dir, 1).Quit();
-        host = new GameHost(dir, 1);
+        new GameHost(dir, 1, lang).Quit();
+        host = new GameHost(dir, 1, lang);
         host.Wait(2);
-        host.Run("click englishPlayBtn");
+        host.Run(lang == "English" ? "click englishPlayBtn" : "click chinesePlayBtn");
         host.Wait(2);
     }
 
@@ -253,14 +253,13 @@ public class OnlineTests : IDisposable
     [Fact]
     public void AskingFacebookFriendsAndWechatSharingFailVisiblyAndGrantNothing()
     {
-        Map();
+        Map("Chinese (Simplified)"); // a Chinese device: the coin shop offers the WeChat share
         host.Run("click LifeBtn");
         host.Run("click AskFriendsBtn");
         host.Wait(2);
         Assert.Contains("titleFailedTxt: Failed", host.Show());
         Assert.Equal(5, Helper.GD().LifeNum);
         host.Run("click LivesCloseBtn");
-        Helper.GD().isChinese = true; // a Chinese device: the coin shop offers the WeChat share
         host.Run("click CoinBtn");
         host.Run("click WechatShareBtn");
         host.Wait(1);
@@ -282,6 +281,7 @@ public class OnlineTests : IDisposable
         host.Wait(1);
         var cells = Live<RankCell>(); // me: rank 63 of 65, shown with the 10 above and below
         Assert.Equal(Enumerable.Range(53, 13).Select(r => r.ToString()), cells.Select(c => c.badgeSpArr.First(b => b.activeSelf).GetComponentInChildren<Text>().text));
+        Assert.Equal(("Player77", "63"), (cells[10].nameTx.text, cells[10].badgeSpArr.First(b => b.activeSelf).GetComponentInChildren<Text>().text));
         Assert.DoesNotContain(cells, c => c.badgeSpArr[0].activeSelf);
     }
 }

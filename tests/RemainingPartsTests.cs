@@ -275,34 +275,6 @@ public class RemainingPartsTests
     }
 
     [Fact]
-    public void AdPanelPlayNowOpensTheStoreRecordsTheClickAndHides()
-    {
-        string dir = Dir();
-        var host = ToMap(dir);
-        Assert.Contains("NewGamePromoteIcon", host.Show());
-        var ad = Object.FindObjectOfType<MapUIController>().adPanel.gameObject;
-        ad.SetActive(true);
-        host.Run("click AdCloseBtn");
-        Assert.False(ad.activeSelf);
-        Assert.False(Helper.SV().isClickAd);
-        ad.SetActive(true);
-        var output = new StringWriter();
-        var stdout = System.Console.Out;
-        System.Console.SetOut(output);
-        try { host.Run("click PlayNowBtn"); }
-        finally { System.Console.SetOut(stdout); }
-        Assert.Contains("OpenURL: market://details?id=com.example.puzzlegame", output.ToString());
-        Assert.False(ad.activeSelf);
-        host.Quit();
-        host = Boot(dir);
-        Assert.True(Helper.SV().isClickAd);
-        host.Run("click englishPlayBtn");
-        host.Wait(2);
-        Assert.DoesNotContain("NewGamePromoteIcon", host.Show());   // the map hides the promotion once clicked
-        Engine.Quit();
-    }
-
-    [Fact]
     public void MapTestButtonsTakeALifeAddBoostersAndGiveItBack()
     {
         var host = ToMap(Dir());

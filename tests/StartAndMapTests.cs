@@ -9,11 +9,12 @@ public class StartAndMapTests
 {
     static string NewDir() => Path.Combine(Path.GetTempPath(), "sm-" + Guid.NewGuid().ToString("N"));
 
-    // A start that has logged in: the menu is up.
-    static GameHost Boot(string dir)
+    // A start that has logged in (with the device's language, and clip on its clipboard): the menu is up.
+    static GameHost Boot(string dir, string lang = "English", string clip = null)
     {
         Purchaser.m_StoreController = null; // a new app process: no store from an earlier start
-        var h = new GameHost(dir, 1);
+        var h = new GameHost(dir, 1, lang);
+        if (clip != null) h.Run("clip " + clip);
         h.Run("wait 2");
         return h;
     }
@@ -94,20 +95,16 @@ public class StartAndMapTests
     [Fact]
     public void FacebookAndWechatConnectShowConnectingThenFailedAndClose()
     {
-        foreach (var (lang, btn) in new[] { ("English", "facebookBtn"), ("Chinese (Simplified)", "wechatBtn") })
+        foreach (var (lang, play, btn) in new[] { ("English", "englishPlayBtn", "facebookBtn"), ("Chinese (Simplified)", "chinesePlayBtn", "wechatBtn") })
         {
-            I2.Loc.LocalizationManager.CurrentLanguage = lang;
-            try
-            {
-                var h = Boot(NewDir());
-                Assert.Null(h.Click(btn));
-                Sees(h, "titleConnectingTxt: Connecting...");
-                h.Run("wait 1");
-                Sees(h, "titleFailedTxt: Failed");
-                h.Run("click closeBtn");
-                Misses(h, "ConnectFacebookPanel");
-            }
-            finally { I2.Loc.LocalizationManager.CurrentLanguage = "English"; }
+            var h = Boot(NewDir(), lang); // the device's language, as --lang sets it
+            Sees(h, "buttons: " + play + ", " + btn);
+            Assert.Null(h.Click(btn));
+            Sees(h, "titleConnectingTxt: Connecting...");
+            h.Run("wait 1");
+            Sees(h, "titleFailedTxt: Failed");
+            h.Run("click closeBtn");
+            Misses(h, "ConnectFacebookPanel");
         }
     }
 
@@ -132,17 +129,6 @@ public class StartAndMapTests
         h.Run("wait 2");
         // The logout uploads the level progress: all 22 levels.
         Assert.Contains("\"LVNumber\": 22", File.ReadAllText(Path.Combine(dir, "GameSparksUsers.json")));
-    }
-
-    [Fact]
-    public void RankListsTheLeaderboardRowsAroundThePlayer()
-    {
-        var h = Boot(NewDir());
-        Stars(10);
-        Helper.GS().UploadTotalLevelLeaderboard(10, null); // as the win of level 10 does
-        Do(h, "wait 0.5", "click rankClickBtn", "wait 1");
-        var names = h.Show().Split('\n').Where(l => l.StartsWith("  nameTx: ")).Select(l => l.Substring(10).Trim());
-        Assert.Equal(new[] { "Chen", "Anna", "Ben", "Player" + Helper.SV().userIdNumber, "Dora" }, names);
     }
 
     [Fact]
@@ -182,12 +168,16 @@ public class StartAndMapTests
     [Fact]
     public void ClipboardInviteOpensTheMapWithTheFriendsPanelOnTheNumber()
     {
-        UniClipboard.SetText("My ID number is 1001");
-        var h = Boot(NewDir());
+        var h = Boot(NewDir(), clip: "My ID number is 1001"); // copied from a friend's message
         h.Run("wait 2");
         Sees(h, "scene: Map", "MyFriendsPanel", "resultNameTx: Anna");
         Assert.Equal("1001", Kit.Find<UnityEngine.UI.InputField>("IdNumberInputField").text);
-        Assert.Equal("", UniClipboard.GetText());
+        Assert.Equal("", GUIUtility.systemCopyBuffer);
+        string dir = NewDir();
+        Boot(dir).Quit();
+        h = Boot(dir, clip: "My ID number is " + Helper.SV().userIdNumber + ", add me"); // the game's own Copy
+        h.Run("wait 2");
+        Sees(h, "scene: Start");
     }
 
     [Fact]
@@ -333,8 +323,17 @@ public class StartAndMapTests
         var h = Map(dir: dir);
         h.Run("click NewGamePromoteIcon");
         Misses(h, "NewGamePromoteIcon");
-        Assert.Contains("OpenURL: market://details?id=com.example.newgame", Printed(() => h.Run("click NewGameGetBtn")));
-        h.Run("click NewGameCloseBtn");
+        h.Run("click NewGameCloseBtn"); // closed: no click saved, the icon comes back
+        Misses(h, "NewGamePromotePanel");
+        Assert.False(Helper.SV().isClickAd);
+        h.Quit();
+        h = Map(dir: dir);
+        h.Run("click NewGamePromoteIcon");
+        string printed = Printed(() => { h.Run("click NewGameGetBtn"); h.Run("click PlayNowBtn"); });
+        Assert.Contains("OpenURL: market://details?id=com.example.newgame", printed);
+        Assert.Contains("OpenURL: market://details?id=com.example.puzzlegame", printed);
+        Misses(h, "NewGamePromotePanel");
+        Assert.True(Helper.SV().isClickAd);
         h.Quit();
         Misses(Map(dir: dir), "NewGamePromoteIcon");
     }

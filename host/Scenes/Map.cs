@@ -94,14 +94,13 @@ public static partial class Scenes
         ui.ipadItemScale2 = bottom;
         Kit.Wire(OptionPanel(canvas).optionMenuBtnArr[0], ui, "QuitBtnClick");
 
-        // Promotions: the new-game icon and panel, and the (unused) ad panel.
-        ui.newGamePromotePanel = Kit.Ui("NewGamePromotePanel", canvas, false);
-        Kit.Button("NewGameGetBtn", ui.newGamePromotePanel.transform, ui, "NewGameGetBtnClick");
-        Kit.Button("NewGameCloseBtn", ui.newGamePromotePanel.transform, ui.newGamePromotePanel, "SetActive", false);
-        ui.newGamePromoteIcon = Kit.Button("NewGamePromoteIcon", canvas, ui, "NewGamePromoteIconClick").gameObject;
-        ui.adPanel = Kit.Add<AdPanel>("AdPanel", canvas, false);
+        // Promotions: the new-game icon and its panel, which is the AdPanel.
+        ui.adPanel = Kit.Add<AdPanel>("NewGamePromotePanel", canvas, false);
+        ui.newGamePromotePanel = ui.adPanel.gameObject;
+        Kit.Button("NewGameGetBtn", ui.adPanel.transform, ui, "NewGameGetBtnClick");
         Kit.Button("PlayNowBtn", ui.adPanel.transform, ui.adPanel, "PlayNowBtnClick");
-        Kit.Button("AdCloseBtn", ui.adPanel.transform, ui.adPanel, "CloseBtnClick");
+        Kit.Button("NewGameCloseBtn", ui.adPanel.transform, ui.adPanel, "CloseBtnClick");
+        ui.newGamePromoteIcon = Kit.Button("NewGamePromoteIcon", canvas, ui, "NewGamePromoteIconClick").gameObject;
 
         // Dialogs over everything.
         ui.dialogMessagePanel = Kit.Add<DialogMessagePanel>("DialogMessagePanel", canvas, false);

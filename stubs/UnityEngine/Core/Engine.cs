@@ -1,7 +1,8 @@
 // The engine's player loop, driven by the host and the tests (Unity itself has no such class).
 //
 //   Engine.Reset(dataPath, clearScenes)  fresh world: every object (assets too) dropped without messages; time,
-//                                        input, Random (seed 0), PlayerPrefs cache, Application state reset;
+//                                        input, Random (seed 0), PlayerPrefs cache, Application state and the
+//                                        clipboard reset;
 //                                        dataPath (default <program dir>/PersistentData) becomes
 //                                        Application.persistentDataPath; scene registrations kept unless asked.
 //   Engine.Resetting                     event raised by Reset, for other stand-ins' static state.
@@ -62,6 +63,7 @@ namespace UnityEngine
             Random.InitState(0);
             PlayerPrefs.s_Data = null;
             Application.Reset();
+            GUIUtility.systemCopyBuffer = "";
             Resetting?.Invoke();
         }
 

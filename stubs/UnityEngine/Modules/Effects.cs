@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.ParticleSystem (plays for its duration; nothing is drawn), Rigidbody (spins
-// its transform by its angular velocity), the immediate-mode GUI.Label and WWW (finishes a frame later).
+// its transform by its angular velocity), the immediate-mode GUI.Label, the device's clipboard
+// (GUIUtility.systemCopyBuffer, written by the host's clip command) and WWW (finishes a frame later).
 using System;
 
 namespace UnityEngine
@@ -108,6 +109,12 @@ namespace UnityEngine
     {
         public static string lastLabel;
         public static void Label(Rect position, string text, GUIStyle style) { lastLabel = text; }
+    }
+
+    // The device's clipboard; a new world (Engine.Reset) starts with it empty.
+    public static class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
     }
 
     // No network here: the request finishes on the next frame with a blank texture.
