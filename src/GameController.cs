@@ -64,8 +64,9 @@ public class GameController : MonoBehaviour
                         if (Helper.GD().gamePlayState == GamePlayState.PendingLevelFailed && Helper.SD().type == LevelType.TargetSore && CurrentPlayerScore >= GameData.SD().targetScore)
                         {
                             SwitchToGameCompleteState();
+                            return;
                         }
-                        else if (Helper.GD().gamePlayState == GamePlayState.PendingLevelFailed)
+                        if (Helper.GD().gamePlayState == GamePlayState.PendingLevelFailed)
                         {
                             Helper.GD().gamePlayState = GamePlayState.Pause;
                             Helper.UC().ShowOutOfMovePanel();

@@ -1,7 +1,8 @@
 /*
  * The level map: one MapLevel per level of GameData's level list, laid out under content. Level 1 is always
- * open and level n opens once level n-1 is cleared (0 to 3 stars recorded; -1 is never played). Stars are kept through the static progress manager,
- * which stores them in the save data, so CompleteLevel works from the Level scene too.
+ * open and level n opens once level n-1 is cleared (0 to 3 stars recorded; -1 is never played). Stars are
+ * kept through the static progress manager, which stores them in the save data, so CompleteLevel works from
+ * the Level scene too.
  */
 using System;
 using System.Collections;

@@ -174,8 +174,10 @@ public class StartAndMapTests
         Assert.Equal("1001", Kit.Find<UnityEngine.UI.InputField>("IdNumberInputField").text);
         Assert.Equal("", GUIUtility.systemCopyBuffer);
         string dir = NewDir();
-        Boot(dir).Quit();
-        h = Boot(dir, clip: "My ID number is " + Helper.SV().userIdNumber + ", add me"); // the game's own Copy
+        Boot(dir);
+        string own = "My ID number is " + Helper.SV().userIdNumber + ", add me"; // the game's own Copy
+        Engine.Quit();
+        h = Boot(dir, clip: own);
         h.Run("wait 2");
         Sees(h, "scene: Start");
     }
