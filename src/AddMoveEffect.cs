@@ -22,7 +22,7 @@ public class AddMoveEffect : MonoBehaviour
 		transform.localScale = new Vector3(1, 1, 1);
 		Helper.DW(0.5f, () =>
 		{
-			GetComponent<Animation>().DOPlay();
+			GetComponent<Animation>().Play();
 		});
 
 	}

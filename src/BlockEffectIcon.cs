@@ -1,6 +1,6 @@
 /*
  * Shows the sprite for a tile's special effect: Star uses the first sprite and Cross the second,
- * while any other effect, Boom included, leaves the current sprite unchanged.
+ * while Boom uses the sprite the icon started with.
  */
 using UnityEngine;
 
@@ -9,6 +9,7 @@ public class BlockEffectIcon : MonoBehaviour
 	public Sprite[] _blockIconSp;
 
 	BlockEffect _type;
+	Sprite _boomSp;
 
 	public BlockEffect Type
 	{
@@ -19,9 +20,13 @@ public class BlockEffectIcon : MonoBehaviour
 		set
 		{
 			_type = value;
+			if (_boomSp == null) _boomSp = GetComponent<SpriteRenderer>().sprite;
 			Sprite sp = null;
 			switch (_type)
 			{
+				case BlockEffect.Boom:
+					sp = _boomSp;
+					break;
 				case BlockEffect.Star:
 					sp = _blockIconSp[0];
 					break;

@@ -127,6 +127,7 @@ public class CleanController {
 		BlockType scoreType = BlockType.type1;
 		int blockCount = this._blockList.Count;
 		if (this._blockList.Count > 0) {
+			scorePos = _blockList [0].transform.position;
 			if (this._blockList.Count > 3 && !_IsNotDoCombine) {
 
 				_blockList.Sort (delegate(Block b1, Block b2) {
@@ -205,7 +206,6 @@ public class CleanController {
 
 			if ((int)scoreType < 7) {
 				int score = 0;
-				scorePos = _blockList [0].transform.position;
 				int addTime = blockCount - 3;
 				if (blockCount > 3) {
 					score = 60;

@@ -103,7 +103,7 @@ public class FriendCell : MonoBehaviour {
 					}
 					if (Mathf.Abs (offset) > 20) {
 						if (animTweener != null) {
-							animTweener.TogglePause ();
+							animTweener.Pause ();
 						}
 						scrollRect.enabled = false;
                         isEnterMove = true;

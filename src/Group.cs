@@ -151,7 +151,6 @@ public class Group : MonoBehaviour
             child.position = (Vector2)downFlowPosListParent[i] + new Vector2(0, GameData.blockSize.height);
         }
 
-        List<Transform> alreadySetBlockTFList = new List<Transform>();
         for (int i = 0; i < transform.childCount; i++)
         {
             Block currentBlock = transform.GetChild(i).GetComponent<Block>();
@@ -163,15 +162,14 @@ public class Group : MonoBehaviour
                 int rowDistance = nextBlock.Pos.row - currentBlock.Pos.row;
                 if (currentBlock.Pos.column == nextBlock.Pos.column)
                 {
-                    if (rowDistance > 0 && !alreadySetBlockTFList.Contains(nextGhostChild))
+                    // Each block of the group below it in its column raises its ghost one cell.
+                    if (rowDistance > 0)
                     {
                         nextGhostChild.position += new Vector3(0, GameData.blockSize.height, 0);
-                        alreadySetBlockTFList.Add(nextGhostChild);
                     }
-                    else if (rowDistance < 0 && !alreadySetBlockTFList.Contains(currentGhostChild))
+                    else if (rowDistance < 0)
                     {
                         currentGhostChild.position += new Vector3(0, GameData.blockSize.height, 0);
-                        alreadySetBlockTFList.Add(currentGhostChild);
                     }
                 }
             }

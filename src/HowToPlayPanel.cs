@@ -35,7 +35,6 @@ public class HowToPlayPanel : MonoBehaviour
         if (currentSceneIndex < sceneArr.Length)
         {
             sceneArr[currentSceneIndex].SetActive(true);
-            Helper.GD().audioSourcePlayer.PlayWithName("Page");
         }
         else
         {

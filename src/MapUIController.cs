@@ -47,11 +47,11 @@ public class MapUIController : MonoBehaviour
     void Start()
     {
         StartCoroutine(InitDelay());
-        Helper.GD().PlayBGMOpen();
     }
     IEnumerator InitDelay()//等gamedata初始化完毕
     {
         yield return new WaitUntil(() => Helper.GD() != null);
+        Helper.GD().PlayBGMOpen();
         Helper.GD().lifeNumChangeAct += LifeNumChangeHandler;
         Helper.GD().saveDataChangeAct += LifeNumChangeHandler;
         LifeNumChangeHandler();

@@ -98,7 +98,7 @@ public partial class MessagePanel : MonoBehaviour
         }
 
         contentNode.GetComponent<RectTransform>().sizeDelta = new Vector2(0,
-            contentNode.GetComponent<RectTransform>().sizeDelta.y *
+            67 *
             contentNode.GetComponentsInChildren<MessageCellMgr>().Length);
     }
 

@@ -139,7 +139,7 @@ public class OptionBtnPanel : MonoBehaviour
 
             Button btnn = optionBtn.GetComponent<Button>();
 
-            if (EventSystem.current.currentSelectedGameObject != optionBtn && isOptionBtnUnfold == true && isModalClosePanel == false)
+            if (EventSystem.current.currentSelectedGameObject != optionBtn.gameObject && isOptionBtnUnfold == true && isModalClosePanel == false)
             {
                 OptionBtnClick(btnn);
             }
@@ -176,7 +176,7 @@ public class OptionBtnPanel : MonoBehaviour
             {
                 Button btn = optionBtn.GetComponent<Button>();
 
-                if (EventSystem.current.currentSelectedGameObject != optionBtn && isOptionBtnUnfold == true && isModalClickPanel == false)
+                if (EventSystem.current.currentSelectedGameObject != optionBtn.gameObject && isOptionBtnUnfold == true && isModalClickPanel == false)
                 {
                     OptionBtnClick(btn);
                 }

@@ -134,6 +134,7 @@ public class SpinWheelScript : MonoBehaviour
         Helper.GD().isSpinWheelEnable = false;
 
         Helper.GD().audioSourcePlayer.PlayWithName("spinReward");
+        m_spinning = false;
     }
 
     public void OnDisable()

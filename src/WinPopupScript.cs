@@ -14,9 +14,12 @@ public class WinPopupScript : MonoBehaviour
 
     private static Action<bool> nc;
 
+    private string levelFormat;
+
     private void OnEnable()
     {
-        levelTx.text = string.Format(levelTx.text, (Helper.GD()._levelDataList.item.IndexOf(Helper.SD()) + 1).ToString().PadLeft(2, '0'));
+        if (levelFormat == null) levelFormat = levelTx.text;
+        levelTx.text = string.Format(levelFormat, (Helper.GD()._levelDataList.item.IndexOf(Helper.SD()) + 1).ToString().PadLeft(2, '0'));
         var currentlevelRecordStar = Helper.SV().GetStarData(Helper.GD().SelectedLevelNum);
         if (currentlevelRecordStar == -1)
         {
@@ -57,10 +60,10 @@ public class WinPopupScript : MonoBehaviour
     }
 
     public void SetStarNum(int starNum) {
-        for (int i = 0; i < starNum; i++)
+        for (int i = 0; i < starsYellowArr.Length; i++)
         {
             GameObject yellowStar = starsYellowArr[i];
-            yellowStar.SetActive(true);
+            yellowStar.SetActive(i < starNum);
         }
     }
     public void RepeatBtnClick()

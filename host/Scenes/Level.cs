@@ -202,11 +202,12 @@ public static partial class Scenes
         Kit.Text("LevelNum", panel);
     }
 
-    // The +moves effect: its clip sends six AddOneMove and then Close.
+    // The +moves effect: its clip sends six AddOneMove and then Close; the effect starts it itself.
     static AddMoveEffect AddMoves(Transform canvas)
     {
         var go = Kit.Ui("AddMoveEffect", canvas, false);
         var clip = go.AddComponent<Animation>();
+        clip.playAutomatically = false;
         for (int i = 0; i < 6; i++) clip.AddEvent(0.6f + 0.2f * i, "AddOneMove");
         clip.AddEvent(2f, "Close");
         var e = go.AddComponent<AddMoveEffect>();

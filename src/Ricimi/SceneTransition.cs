@@ -20,8 +20,7 @@ namespace Ricimi
 
         public void PerformTransition()
         {
-            // Always passes 0.5 and black to LoadLevel along with the scene name.
-            Transition.LoadLevel(scene, 0.5f, Color.black);
+            Transition.LoadLevel(scene, duration, color);
         }
     }
 }

@@ -112,12 +112,7 @@ namespace DG.Tweening
             if (active && !playing) { playing = true; playPending = true; }
         }
 
-        internal void Pause() { playing = false; }
-
-        public void TogglePause()
-        {
-            if (playing) Pause(); else Play();
-        }
+        public void Pause() { playing = false; }
 
         internal void PlayBackwards() { backwards = true; Play(); }
 
