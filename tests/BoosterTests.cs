@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Boosters in a level (issue 6): one test per job, then the faults mended on their paths.
+// Boosters in a level: one test per job, then the faults mended on their paths.
 public class BoosterTests
 {
     static GameData GD => GameData.Instance;

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using BT = BoosterType;
 
-// Playing a level (issue 5): one test per job, driven through the host.
+// Playing a level: one test per job, driven through the host.
 public class LevelPlayTests
 {
     static GameData GD => GameData.Instance;
@@ -73,7 +73,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job01_BoardAndGoalIntro()
+    public void BoardAndGoalIntro()
     {
         var h = Open(21, wait: 0.5f);
         string s = h.Show();
@@ -88,7 +88,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job02_Steering()
+    public void Steering()
     {
         var h = Open(2, 0, 3);
         var f = Falling(h.Show());
@@ -114,7 +114,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job03_MovesAndFirstMoveLife()
+    public void MovesAndFirstMoveLife()
     {
         var h = Open(2, 0);
         Assert.Equal(5, GD.LifeNum);
@@ -125,7 +125,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job04_MatchScoreAndStars()
+    public void MatchScoreAndStars()
     {
         var h = Open(2, 0);
         h.Drag(0, 2, 0, -3); // B B B in an L: cleared, the C on top falls
@@ -140,7 +140,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job05_SpecialBlocks()
+    public void SpecialBlocks()
     {
         var h = Open(22, 1);
         Assert.Equal("A[B B+E A C*D C%", Row(Play(h, "lll"), 2));
@@ -153,7 +153,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job06_ObstaclesAndCovers()
+    public void ObstaclesAndCovers()
     {
         var h = Open(21, 1);
         string s = Play(h, "rrrdllld"); // D D D beside the cookie 4 and a mystery item
@@ -166,7 +166,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job07_DropDownRain()
+    public void DropDownRain()
     {
         var h = Open(13, 1, 16);
         Assert.DoesNotContain(Cells(h.Show()), c => c == 'S' || c == '1');
@@ -184,7 +184,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job08_CollectGoals()
+    public void CollectGoals()
     {
         var h = Open(3, 2);
         h.Tap(0, 0); // the collect guide
@@ -198,7 +198,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job09_WinHappyTimeAndSaves()
+    public void WinHappyTimeAndSaves()
     {
         var h = Open(3, 2);
         Helper.SV().SetStarData(2, 3); // levels 1 and 2 won before
@@ -245,7 +245,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job10_OutOfMoves()
+    public void OutOfMoves()
     {
         // Mended: a last landing whose clear reached the target was checked before the clear scored.
         var h = Open(2, 0);
@@ -289,7 +289,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job11_OutOfRange()
+    public void OutOfRange()
     {
         var h = Open(2, 0);
         Play(h, "dddddd"); // piled up in the middle
@@ -304,7 +304,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job12_WinPopup()
+    public void WinPopup()
     {
         var h = Open(2, 0);
         Helper.SV().SetStarData(2, 1); // won before
@@ -326,7 +326,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job13_PauseAndQuit()
+    public void PauseAndQuit()
     {
         var h = Open(2, 0, 1);
         var mc = BT.BoosterType_MagicCandy;
@@ -372,7 +372,7 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void Job14_Tutorials()
+    public void Tutorials()
     {
         string dir = NewDir();
         var h = new GameHost(dir, 1); // first start

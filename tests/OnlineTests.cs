@@ -1,4 +1,4 @@
-// Friends, inbox, rank, leaderboard uploads and sharing against the server stand-in (issue 7).
+// Friends, inbox, rank, leaderboard uploads and sharing against the server stand-in.
 // What reached the server is read from its "[GS]" lines on stderr.
 using System;
 using System.IO;
