@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-// A cell of the gifts panel (MessagePanel.2): collects a gift or gives back what a friend asked for.
+// A cell of the gifts panel (MessagePanel.Gifts): collects a gift or gives back what a friend asked for.
 public class MessageCellMgr : MonoBehaviour
 {
     public GameObject otherMessageNode;
