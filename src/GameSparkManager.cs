@@ -147,9 +147,9 @@ public class GameSparkManager
                     Dictionary<string, object> m = new Dictionary<string, object>();
                     if (response.ContainsKey("data"))
                     {
-                        m["data"] = ((GSData) ((IDictionary<string, object>)response.BaseData)["data"]).BaseData;
-                        m["messageId"] = ((IDictionary<string, object>) response.BaseData)["messageId"];
-                        m["summary"] = ((IDictionary<string, object>) response.BaseData)["summary"];
+                        m["data"] = ((GSData)response.BaseData["data"]).BaseData;
+                        m["messageId"] = response.BaseData["messageId"];
+                        m["summary"] = response.BaseData["summary"];
                         
                         Debug.Log(m["data"]);
                         Debug.Log(m["messageId"]);
@@ -934,7 +934,7 @@ public class GameSparkManager
                 .SetLeaderboardShortCode(lbShortCode)
                 .SetEntryCount(20)
                 .Send((response) => {
-                        callbackFunction((GameSparks.Core.GSTypedResponse)response);
+                        callbackFunction(response);
                 });
 
     }
