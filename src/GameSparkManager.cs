@@ -255,11 +255,11 @@ public class GameSparkManager
 
         if (!FB.IsInitialized)
         {
-            FB.Init(ConnectGameSparksToGameSparks);
+            FB.Init(ConnectFacebookToGameSparks);
         }
         else
         {
-            ConnectGameSparksToGameSparks();
+            ConnectFacebookToGameSparks();
         }
 
     }
@@ -495,7 +495,7 @@ public class GameSparkManager
     }
 
 
-    void ConnectGameSparksToGameSparks()
+    void ConnectFacebookToGameSparks()
     {
 
         FB.ActivateApp();
