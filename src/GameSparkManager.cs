@@ -717,14 +717,12 @@ public class GameSparkManager
         Helper.GD().StartCoroutine(GetFacebookAvatarSPByFIDDelay(callbackAct, fid, isRetry));       
     }
 
-    IEnumerator GetFacebookAvatarSPByFIDDelay(System.Action<Sprite> callbackAct, string fib, bool isRetry = false)
+    IEnumerator GetFacebookAvatarSPByFIDDelay(System.Action<Sprite> callbackAct, string fbid, bool isRetry = false)
     {
         yield return new WaitUntil(()=>FB.IsInitialized == true);
 
         Sprite sp = null;
               
-        string fbid = fib;
-
         if(!string.Equals(fbid, string.Empty))
         {  
             if(Helper.GD().avatarSpCacheDic.ContainsKey(fbid))
