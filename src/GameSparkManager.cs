@@ -878,9 +878,9 @@ public class GameSparkManager
 
                 if (response.ScriptData != null && response.ScriptData.ContainsKey("SearchResult"))
                 {
-                    List<object> leaderboardData = (List<object>)response.ScriptData.BaseData["SearchResult"];
+                    List<object> searchResult = (List<object>)response.ScriptData.BaseData["SearchResult"];
 
-                    callbak(leaderboardData);
+                    callbak(searchResult);
 
                 }
             }
