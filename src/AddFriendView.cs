@@ -144,14 +144,14 @@ public class AddFriendView : MonoBehaviour
 
 	private void SearchUser()
 	{
-		int num = 0;
+		int idNumber = 0;
 
 
 		// Empty, non-numeric or out-of-range input sends no search and shows no message.
-		if (int.TryParse(idNumberInputField.text, out num))
+		if (int.TryParse(idNumberInputField.text, out idNumber))
 		{
-			Debug.Log(num);
-			Helper.GS().SearchUserByIdNumber(num, SearchResult);
+			Debug.Log(idNumber);
+			Helper.GS().SearchUserByIdNumber(idNumber, SearchResult);
 		}
 
 	}
@@ -161,21 +161,21 @@ public class AddFriendView : MonoBehaviour
 	/// </summary>
 	public void NumberIdInputTxOnEndEdit()
 	{
-		int tmpwIndex = 0;
+		int newSwitchIndex = 0;
 		if (idNumberInputField.text.Length == 0)
 		{
-			tmpwIndex = 0;
+			newSwitchIndex = 0;
 		}
 		else
 		{
-			tmpwIndex = 1;
+			newSwitchIndex = 1;
 		}
 
 		// Only a change between empty (0) and non-empty (1) acts here, so editing one number into
 		// another number does not search again.
-		if (tmpwIndex != searchSwitchIndex)
+		if (newSwitchIndex != searchSwitchIndex)
 		{
-			searchSwitchIndex = tmpwIndex;
+			searchSwitchIndex = newSwitchIndex;
 			switch (searchSwitchIndex)
 			{
 				case 0://my number
