@@ -51,17 +51,17 @@ public class FacebookProfilePanel : MonoBehaviour {
                     Dictionary<string, object> entry0 = entries[0] as Dictionary<string, object>;
                     int rank = int.Parse(entry0["rank"].ToString());
                     int score = int.Parse(entry0["LVNumber"].ToString());
-                    string a = entry0["country"].ToString();
+                    string location = entry0["country"].ToString();
                     try
                     {
-                        System.Globalization.RegionInfo regionInfo = new System.Globalization.RegionInfo(a);
-                        a = regionInfo.EnglishName;
+                        System.Globalization.RegionInfo regionInfo = new System.Globalization.RegionInfo(location);
+                        location = regionInfo.EnglishName;
                     }
                     catch
                     {
 
                     }
-                    locationTx.text = a;
+                    locationTx.text = location;
                     lvsTx.text = score.ToString();
                     rankTx.text = rank.ToString();
                 }
