@@ -38,21 +38,21 @@ public class FriendCell : MonoBehaviour {
     {
         foreach (var a in badgeArr)
             a.SetActive(false);
-        var obj = badgeArr[3];
+        var rankBadge = badgeArr[3];
         switch (rank)
         {
             case 1:
-                obj = badgeArr[0];
+                rankBadge = badgeArr[0];
                 break;
             case 2:
-                obj = badgeArr[1];
+                rankBadge = badgeArr[1];
                 break;
             case 3:
-                obj = badgeArr[2];
+                rankBadge = badgeArr[2];
                 break;
         }
-        obj.SetActive(true);
-        obj.transform.Find("rankTx").GetComponent<Text>().text = rank.ToString();
+        rankBadge.SetActive(true);
+        rankBadge.transform.Find("rankTx").GetComponent<Text>().text = rank.ToString();
 
     }
 
