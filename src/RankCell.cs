@@ -54,8 +54,7 @@ public class RankCell : MonoBehaviour
         // GetPlayerRealLocalName before display.
         if (tmpName.Contains(Helper.AvatarIDSeparator))
         {
-            string realName = tmpName;
-            tmpName = Helper.GD().GetPlayerRealLocalName(realName);
+            tmpName = Helper.GD().GetPlayerRealLocalName(tmpName);
         }
 
         nameTx.text = tmpName;
