@@ -102,7 +102,7 @@ public class RankPanel : MonoBehaviour
                     avatarId = int.Parse(Helper.GD().GetPlayerRealLocalAvatarID(userName));
                 }
                 
-                var rankCell = Instantiate(rankCellPrefab, rankContainer.transform) as RankCell;
+                var rankCell = Instantiate(rankCellPrefab, rankContainer.transform);
                 
                 rankCell.InitCell(userName, LVLNum, country, fbId, userId, rank, wechatImg, avatarId);
             }
