@@ -102,8 +102,7 @@ public class AskPlayerLifePanel : MonoBehaviour
 				{
 					// Each ticked id is prefixed by a comma, so ids "a" and "b" give ",a,b", and
 					// Remove(0, 1) below turns it into "a,b"; with nothing ticked nothing is sent.
-					string userId = "," + item.userId;
-					userIdStr += userId;
+					userIdStr += "," + item.userId;
 				}
 			}
 			if (userIdStr.Length > 0)
