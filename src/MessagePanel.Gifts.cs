@@ -57,32 +57,32 @@ public partial class MessagePanel : MonoBehaviour
         }
         else
         {
-            foreach (GameMessage.Gift temp in message.Gifts)
+            foreach (GameMessage.Gift gift in message.Gifts)
             {
                 MessageData md = new MessageData();
-                md.snapshot = temp.Snapshot;
-                md.entryId = temp.EntryId;
-                if (temp.MessageType == "giveFiveLife")
+                md.snapshot = gift.Snapshot;
+                md.entryId = gift.EntryId;
+                if (gift.MessageType == "giveFiveLife")
                 {
-                    giveItem.Add(temp.EntryId);
+                    giveItem.Add(gift.EntryId);
                     md.item = Item.SendLives;
                    
                 }
-                else if (temp.MessageType == "GiveTicket")
+                else if (gift.MessageType == "GiveTicket")
                 {
-                    giveItem.Add(temp.EntryId);
+                    giveItem.Add(gift.EntryId);
                     md.item = Item.SendTickets;
                 }
-                else if (temp.MessageType == "GiveTokens")
+                else if (gift.MessageType == "GiveTokens")
                 {
-                    giveItem.Add(temp.EntryId);
+                    giveItem.Add(gift.EntryId);
                     md.item = Item.SendTokens;
                 }
                 else
                 {
-                    if (temp.MessageType == "RequestReceive")
+                    if (gift.MessageType == "RequestReceive")
                     {
-                        askItem.Add(temp.EntryId);
+                        askItem.Add(gift.EntryId);
                         md.item = Item.RequestLives;
                     }
 
