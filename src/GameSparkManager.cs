@@ -147,9 +147,9 @@ public class GameSparkManager
                     Dictionary<string, object> m = new Dictionary<string, object>();
                     if (response.ContainsKey("data"))
                     {
-                        m["data"] = ((GSData) ((IDictionary<string, object>)response.BaseData)["data"]).BaseData;
-                        m["messageId"] = ((IDictionary<string, object>) response.BaseData)["messageId"];
-                        m["summary"] = ((IDictionary<string, object>) response.BaseData)["summary"];
+                        m["data"] = ((GSData)response.BaseData["data"]).BaseData;
+                        m["messageId"] = response.BaseData["messageId"];
+                        m["summary"] = response.BaseData["summary"];
                         
                         Debug.Log(m["data"]);
                         Debug.Log(m["messageId"]);
@@ -255,11 +255,11 @@ public class GameSparkManager
 
         if (!FB.IsInitialized)
         {
-            FB.Init(ConnectGameSparksToGameSparks);
+            FB.Init(ConnectFacebookToGameSparks);
         }
         else
         {
-            ConnectGameSparksToGameSparks();
+            ConnectFacebookToGameSparks();
         }
 
     }
@@ -495,7 +495,7 @@ public class GameSparkManager
     }
 
 
-    void ConnectGameSparksToGameSparks()
+    void ConnectFacebookToGameSparks()
     {
 
         FB.ActivateApp();
@@ -717,14 +717,12 @@ public class GameSparkManager
         Helper.GD().StartCoroutine(GetFacebookAvatarSPByFIDDelay(callbackAct, fid, isRetry));       
     }
 
-    IEnumerator GetFacebookAvatarSPByFIDDelay(System.Action<Sprite> callbackAct, string fib, bool isRetry = false)
+    IEnumerator GetFacebookAvatarSPByFIDDelay(System.Action<Sprite> callbackAct, string fbid, bool isRetry = false)
     {
         yield return new WaitUntil(()=>FB.IsInitialized == true);
 
         Sprite sp = null;
               
-        string fbid = fib;
-
         if(!string.Equals(fbid, string.Empty))
         {  
             if(Helper.GD().avatarSpCacheDic.ContainsKey(fbid))
@@ -880,9 +878,9 @@ public class GameSparkManager
 
                 if (response.ScriptData != null && response.ScriptData.ContainsKey("SearchResult"))
                 {
-                    List<object> leaderboardData = (List<object>)response.ScriptData.BaseData["SearchResult"];
+                    List<object> searchResult = (List<object>)response.ScriptData.BaseData["SearchResult"];
 
-                    callbak(leaderboardData);
+                    callbak(searchResult);
 
                 }
             }
@@ -934,7 +932,7 @@ public class GameSparkManager
                 .SetLeaderboardShortCode(lbShortCode)
                 .SetEntryCount(20)
                 .Send((response) => {
-                        callbackFunction((GameSparks.Core.GSTypedResponse)response);
+                        callbackFunction(response);
                 });
 
     }
