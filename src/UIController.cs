@@ -107,7 +107,7 @@ public class UIController : MonoBehaviour
     public void showScoreLabelAt(Vector2 realPos, int score, BlockType type, bool isAdjustLayer = false, string layerName = "", int layerOrder = 0)
     {
         //instantiate score label
-        Text t = (Instantiate(scoreUnitTxPrefab, transform) as GameObject).GetComponent<Text>();
+        Text t = Instantiate(scoreUnitTxPrefab, transform).GetComponent<Text>();
         t.text = score.ToString();
         int colorIndex = (int)type;
         colorIndex = UnityEngine.Random.Range(0, (scoreColorArr.Length - 2));
@@ -137,7 +137,7 @@ public class UIController : MonoBehaviour
     }
     public void ShowPraiseTxt(string str)
     {
-        GameObject tPrefab = (Instantiate(rewardsLabelTxtPrefab, transform) as GameObject);
+        GameObject tPrefab = Instantiate(rewardsLabelTxtPrefab, transform);
         tPrefab.transform.position = new Vector2(GameData.blockSize.width * GameData.SD().maxRowAndColumn.column * 0.45f, GameData.SD().maxRowAndColumn.row * GameData.blockSize.height * 0.7f);
         tPrefab.GetComponent<Text>().text = str;
         //for ipad scale anchor
@@ -309,7 +309,7 @@ public class UIController : MonoBehaviour
             //使用道具道具數量-１
             Helper.GD().SetBoosterNumByType(BoosterType.BoosterType_BlockFallSlow, (Helper.GD().GetBoosterNumByType(BoosterType.BoosterType_BlockFallSlow) - 1));
             //播放慢速道具效果並刪除道具效果
-            GameObject blockFallSpeedSlowEffects = (Instantiate(blockFallSpeedSlowEffect, effectLayer.transform) as GameObject);
+            GameObject blockFallSpeedSlowEffects = Instantiate(blockFallSpeedSlowEffect, effectLayer.transform);
             blockFallSpeedSlowEffects.transform.position = new Vector2(4.09f, 6.0f);
             Helper.GD().audioSourcePlayer.PlayWithName("Slow");
             //進入如果有做魔法糖道具特效那方格回復掉落就廷遲時間播放，反之就直接回復掉落
@@ -407,7 +407,7 @@ public class UIController : MonoBehaviour
         {
             if (isKeepPanelTime == false)
             {
-                GameObject keepPanelEf = (Instantiate(keepPanelPrefab, blockSquareBG.transform) as GameObject);//播放槽道具存在不死的效果物件
+                GameObject keepPanelEf = Instantiate(keepPanelPrefab, blockSquareBG.transform);//播放槽道具存在不死的效果物件
                 keepPanelEf.transform.localPosition = new Vector2((GameData.blockSize.width * (GameData.SD().maxRowAndColumn.column - 2) + 0.38f), (GameData.SD().maxRowAndColumn.row * GameData.blockSize.height + 0.66f));
                 Helper.GD().SetBoosterNumByType(BoosterType.BoosterType_KeepPanel, (Helper.GD().GetBoosterNumByType(BoosterType.BoosterType_KeepPanel) - 1));//道具數量-１
                 isKeepPanelTime = true;
@@ -513,17 +513,17 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void ValueChangeCheck()
     {
-        if ((double)StarBarFillAmount.fillAmount > 0.48 && starArr[0] != null)
+        if (StarBarFillAmount.fillAmount > 0.48 && starArr[0] != null)
         {
             StarLight(ref starArr[0]);
             Helper.GD()._currentStarNum = 1;
         }
-        if ((double)StarBarFillAmount.fillAmount > 0.64 && starArr[1] != null)
+        if (StarBarFillAmount.fillAmount > 0.64 && starArr[1] != null)
         {
             StarLight(ref starArr[1]);
             Helper.GD()._currentStarNum = 2;
         }
-        if ((double)StarBarFillAmount.fillAmount > 0.99 && starArr[2] != null)
+        if (StarBarFillAmount.fillAmount > 0.99 && starArr[2] != null)
         {
             StarLight(ref starArr[2]);
             Helper.GD()._currentStarNum = 3;
@@ -580,65 +580,65 @@ public class UIController : MonoBehaviour
             int colorIndex = (int)type;
             if (colorIndex >= scoreColorArr.Length)
             {
-                colorIndex = (int)UnityEngine.Random.Range(0, scoreColorArr.Length);
+                colorIndex = UnityEngine.Random.Range(0, scoreColorArr.Length);
             }
             m.startColor = scoreColorArr[colorIndex];
             m2.startColor = scoreColorArr[colorIndex];
         }
         else if (blockIceType == IceType.coverBubble)
         {
-            GameObject g = (Instantiate(coverBubbleEffect, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(coverBubbleEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("IceCover");
         }
         else if (blockIceType == IceType.coverDoubleBubble)
         {
-            GameObject g = (Instantiate(coverDoubleBubbleEffect, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(coverDoubleBubbleEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("DubbleIce");
         }
         else if (blockIceType == IceType.coverChoco)
         {
-            GameObject g = (Instantiate(coverChocoEffect, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(coverChocoEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("ChocoCover");
         }
         else if (type == BlockType.cookie1)
         {
-            GameObject g = (Instantiate(cookieEffect1, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(cookieEffect1, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie");
         }
         else if (type == BlockType.cookie2)
         {
-            GameObject g = (Instantiate(cookieEffect2, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(cookieEffect2, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie1");
         }
         else if (type == BlockType.cookie3)
         {
-            GameObject g = (Instantiate(cookieEffect3, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(cookieEffect3, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie");
         }
         else if (type == BlockType.cookie4)
         {
-            GameObject g = (Instantiate(cookieEffect4, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(cookieEffect4, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie1");
         }
         else if (type == BlockType.cookie5)
         {
-            GameObject g = (Instantiate(cookieEffect5, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(cookieEffect5, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie");
         }
         else if (type == BlockType.stone)
         {
 
-            GameObject g = (Instantiate(stoneEffect, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(stoneEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Stone");
         }
         else if (type == BlockType.blueIce)
         {
-            GameObject g = (Instantiate(woodEffect, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(woodEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Ice");
         }
         else if (type == BlockType.iceLeafs)
         {
-            GameObject g = (Instantiate(woodLeafsEffect, pos, Quaternion.identity) as GameObject);
+            GameObject g = Instantiate(woodLeafsEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Leaf");
         }
         else if (type == BlockType.mysteryItem)
@@ -880,23 +880,23 @@ public class UIController : MonoBehaviour
 
     public GameObject GetBoomEffect()
     {
-        GameObject boomEffect = (Instantiate(blockBoomEffect, effectLayer.transform) as GameObject);
+        GameObject boomEffect = Instantiate(blockBoomEffect, effectLayer.transform);
         return boomEffect;
     }
     public GameObject GetAFireBall(Vector3 pos)
     {
-        GameObject fireball = (Instantiate(blockFireBallEffect, pos, Quaternion.identity) as GameObject);
+        GameObject fireball = Instantiate(blockFireBallEffect, pos, Quaternion.identity);
         fireball.transform.SetParent(effectLayer.transform);
         return fireball;
     }
     public GameObject GetFireBallChargeEffect()
     {
-        GameObject fireballCharge = (Instantiate(blockFireBallChargeEffect, effectLayer.transform) as GameObject);
+        GameObject fireballCharge = Instantiate(blockFireBallChargeEffect, effectLayer.transform);
         return fireballCharge;
     }
     public GameObject GetMysteryEffect()
     {
-        GameObject mystery = (Instantiate(mysteryItemEffect, effectLayer.transform) as GameObject);
+        GameObject mystery = Instantiate(mysteryItemEffect, effectLayer.transform);
         return mystery;
     }
     public GameObject GetBlockCrossEffect()
@@ -997,7 +997,7 @@ public class UIController : MonoBehaviour
                         {
                             if (boosterLightBtnClick == null)
                             {
-                                boosterLightBtnClick = (Instantiate(boosterBtnClickEffect, effectLayer.transform) as GameObject);
+                                boosterLightBtnClick = Instantiate(boosterBtnClickEffect, effectLayer.transform);
                             }
                             else
                             {
@@ -1022,7 +1022,7 @@ public class UIController : MonoBehaviour
                         {
                             if (boosterLightBtnClick == null)
                             {
-                                boosterLightBtnClick = (Instantiate(boosterBtnClickEffect, effectLayer.transform) as GameObject);
+                                boosterLightBtnClick = Instantiate(boosterBtnClickEffect, effectLayer.transform);
                             }
                             else
                             {
@@ -1097,40 +1097,40 @@ public class UIController : MonoBehaviour
 
     public GameObject GetBoosterHammerExploreEffect()
     {
-        GameObject boosterHammerEff = (Instantiate(hammerExplosionEffect, effectLayer.transform) as GameObject);
+        GameObject boosterHammerEff = Instantiate(hammerExplosionEffect, effectLayer.transform);
         return boosterHammerEff;
     }
     public GameObject GetBoosterSwitchEffect()
     {
-        GameObject boosterSwitch = (Instantiate(switchParticlEffectPrefabs, effectLayer.transform) as GameObject);
+        GameObject boosterSwitch = Instantiate(switchParticlEffectPrefabs, effectLayer.transform);
         return boosterSwitch;
     }
     public GameObject GetBoosterSwitchSelectEffect()
     {
-        GameObject boosterSwitchSelect = (Instantiate(SwitchSelectParticleEffectPrefabs, effectLayer.transform) as GameObject);
+        GameObject boosterSwitchSelect = Instantiate(SwitchSelectParticleEffectPrefabs, effectLayer.transform);
         return boosterSwitchSelect;
     }
     public GameObject GetBoosterRandomBoomEffect()
     {
-        return (Instantiate(randomBoomEffect, effectLayer.transform) as GameObject);
+        return Instantiate(randomBoomEffect, effectLayer.transform);
     }
     public GameObject GetBoosterRandomBoomMissileEffect(Vector3 pos)
     {
-        GameObject boosterRandomBoomMissle = (Instantiate(randomBoomMissileEffect, pos, Quaternion.identity) as GameObject);
+        GameObject boosterRandomBoomMissle = Instantiate(randomBoomMissileEffect, pos, Quaternion.identity);
         boosterRandomBoomMissle.transform.SetParent(effectLayer.transform);
         return boosterRandomBoomMissle;
     }
     public GameObject GetBoosterRamdomBoomChargeEffect()
     {
-        return (Instantiate(randomBoomChargeEffct, effectLayer.transform) as GameObject);
+        return Instantiate(randomBoomChargeEffct, effectLayer.transform);
     }
     public GameObject GetBoosterRainbowCandyEffect()
     {
-        return (Instantiate(rainbowCandyEffect, effectLayer.transform) as GameObject);
+        return Instantiate(rainbowCandyEffect, effectLayer.transform);
     }
     public GameObject GetMagicCandyEffect()
     {
-        return (Instantiate(magicCandyBoosterEffect, blockSquareBG.transform) as GameObject);
+        return Instantiate(magicCandyBoosterEffect, blockSquareBG.transform);
     }
     public void BoosterBtnClick(LevelBoosterBtn bBtn)
     {
