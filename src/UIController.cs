@@ -587,58 +587,58 @@ public class UIController : MonoBehaviour
         }
         else if (blockIceType == IceType.coverBubble)
         {
-            GameObject g = Instantiate(coverBubbleEffect, pos, Quaternion.identity);
+            Instantiate(coverBubbleEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("IceCover");
         }
         else if (blockIceType == IceType.coverDoubleBubble)
         {
-            GameObject g = Instantiate(coverDoubleBubbleEffect, pos, Quaternion.identity);
+            Instantiate(coverDoubleBubbleEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("DubbleIce");
         }
         else if (blockIceType == IceType.coverChoco)
         {
-            GameObject g = Instantiate(coverChocoEffect, pos, Quaternion.identity);
+            Instantiate(coverChocoEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("ChocoCover");
         }
         else if (type == BlockType.cookie1)
         {
-            GameObject g = Instantiate(cookieEffect1, pos, Quaternion.identity);
+            Instantiate(cookieEffect1, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie");
         }
         else if (type == BlockType.cookie2)
         {
-            GameObject g = Instantiate(cookieEffect2, pos, Quaternion.identity);
+            Instantiate(cookieEffect2, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie1");
         }
         else if (type == BlockType.cookie3)
         {
-            GameObject g = Instantiate(cookieEffect3, pos, Quaternion.identity);
+            Instantiate(cookieEffect3, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie");
         }
         else if (type == BlockType.cookie4)
         {
-            GameObject g = Instantiate(cookieEffect4, pos, Quaternion.identity);
+            Instantiate(cookieEffect4, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie1");
         }
         else if (type == BlockType.cookie5)
         {
-            GameObject g = Instantiate(cookieEffect5, pos, Quaternion.identity);
+            Instantiate(cookieEffect5, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Cookie");
         }
         else if (type == BlockType.stone)
         {
 
-            GameObject g = Instantiate(stoneEffect, pos, Quaternion.identity);
+            Instantiate(stoneEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Stone");
         }
         else if (type == BlockType.blueIce)
         {
-            GameObject g = Instantiate(woodEffect, pos, Quaternion.identity);
+            Instantiate(woodEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Ice");
         }
         else if (type == BlockType.iceLeafs)
         {
-            GameObject g = Instantiate(woodLeafsEffect, pos, Quaternion.identity);
+            Instantiate(woodLeafsEffect, pos, Quaternion.identity);
             Helper.GD().audioSourcePlayer.PlayWithName("Leaf");
         }
         else if (type == BlockType.mysteryItem)
@@ -880,8 +880,7 @@ public class UIController : MonoBehaviour
 
     public GameObject GetBoomEffect()
     {
-        GameObject boomEffect = Instantiate(blockBoomEffect, effectLayer.transform);
-        return boomEffect;
+        return Instantiate(blockBoomEffect, effectLayer.transform);
     }
     public GameObject GetAFireBall(Vector3 pos)
     {
@@ -891,13 +890,11 @@ public class UIController : MonoBehaviour
     }
     public GameObject GetFireBallChargeEffect()
     {
-        GameObject fireballCharge = Instantiate(blockFireBallChargeEffect, effectLayer.transform);
-        return fireballCharge;
+        return Instantiate(blockFireBallChargeEffect, effectLayer.transform);
     }
     public GameObject GetMysteryEffect()
     {
-        GameObject mystery = Instantiate(mysteryItemEffect, effectLayer.transform);
-        return mystery;
+        return Instantiate(mysteryItemEffect, effectLayer.transform);
     }
     public GameObject GetBlockCrossEffect()
     {
@@ -1097,18 +1094,15 @@ public class UIController : MonoBehaviour
 
     public GameObject GetBoosterHammerExploreEffect()
     {
-        GameObject boosterHammerEff = Instantiate(hammerExplosionEffect, effectLayer.transform);
-        return boosterHammerEff;
+        return Instantiate(hammerExplosionEffect, effectLayer.transform);
     }
     public GameObject GetBoosterSwitchEffect()
     {
-        GameObject boosterSwitch = Instantiate(switchParticlEffectPrefabs, effectLayer.transform);
-        return boosterSwitch;
+        return Instantiate(switchParticlEffectPrefabs, effectLayer.transform);
     }
     public GameObject GetBoosterSwitchSelectEffect()
     {
-        GameObject boosterSwitchSelect = Instantiate(SwitchSelectParticleEffectPrefabs, effectLayer.transform);
-        return boosterSwitchSelect;
+        return Instantiate(SwitchSelectParticleEffectPrefabs, effectLayer.transform);
     }
     public GameObject GetBoosterRandomBoomEffect()
     {
