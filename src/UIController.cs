@@ -137,13 +137,13 @@ public class UIController : MonoBehaviour
     }
     public void ShowPraiseTxt(string str)
     {
-        GameObject tPrefab = Instantiate(rewardsLabelTxtPrefab, transform);
-        tPrefab.transform.position = new Vector2(GameData.blockSize.width * GameData.SD().maxRowAndColumn.column * 0.45f, GameData.SD().maxRowAndColumn.row * GameData.blockSize.height * 0.7f);
-        tPrefab.GetComponent<Text>().text = str;
+        GameObject praiseLabel = Instantiate(rewardsLabelTxtPrefab, transform);
+        praiseLabel.transform.position = new Vector2(GameData.blockSize.width * GameData.SD().maxRowAndColumn.column * 0.45f, GameData.SD().maxRowAndColumn.row * GameData.blockSize.height * 0.7f);
+        praiseLabel.GetComponent<Text>().text = str;
         //for ipad scale anchor
         if (Helper.GD().deviceType == DeviceType.Ipad)
         {
-            tPrefab.GetComponent<Text>().fontSize = 105;
+            praiseLabel.GetComponent<Text>().fontSize = 105;
         }
     }
     // Use this for initialization
@@ -447,21 +447,21 @@ public class UIController : MonoBehaviour
         {
             if (currentLevel == i)
             {
-                PlayerGuideType tempType = Helper.GD().playGuildeSettingData[i];
-                if (!Helper.SV().showPlayerGuideRecordDic.ContainsKey((int)tempType))
+                PlayerGuideType guideType = Helper.GD().playGuildeSettingData[i];
+                if (!Helper.SV().showPlayerGuideRecordDic.ContainsKey((int)guideType))
                 {
                     Helper.GD().UnlockBoosterWithLevel(currentLevel);
-                    Helper.SV().showPlayerGuideRecordDic[(int)tempType] = true;
+                    Helper.SV().showPlayerGuideRecordDic[(int)guideType] = true;
                     //教學結束就繼續遊戲
                     playerGuide.closeAct = delegate()
                     {
                         Helper.GD().gamePlayState = GamePlayState.GamePlayNormal;
                         Helper.GC().ResemeGame();
                     };
-                    playerGuide.guideType = tempType;
+                    playerGuide.guideType = guideType;
                     playerGuide.gameObject.SetActive(true);
                     //保持圖示特別叫出來早介紹
-                    if (tempType == PlayerGuideType.keepGuideUnlocked)
+                    if (guideType == PlayerGuideType.keepGuideUnlocked)
                     {
                         Helper.GD().gamePlayState = GamePlayState.Pause;
                         Helper.GC().PauseGame();
@@ -477,10 +477,10 @@ public class UIController : MonoBehaviour
     /// <summary>
     /// 购买道具回调
     /// </summary>
-    /// <param name="obj"></param>
-    private void ShowBuyBoosterPanelHander(BoosterType obj)
+    /// <param name="boosterType"></param>
+    private void ShowBuyBoosterPanelHander(BoosterType boosterType)
     {
-        boosterShop.bType = obj;
+        boosterShop.bType = boosterType;
         boosterShop.gameObject.SetActive(true);
     }
     /// <summary>
@@ -1130,12 +1130,12 @@ public class UIController : MonoBehaviour
     {
         BoosterType boosterType = bBtn.bType;
 
-        int num = Helper.GD().GetBoosterNumByType(boosterType);
-        if (num < 0)//物品未解鎖
+        int boosterNum = Helper.GD().GetBoosterNumByType(boosterType);
+        if (boosterNum < 0)//物品未解鎖
         {
             Debug.Log("lock");
         }
-        else if (num == 0)//物品數量不足
+        else if (boosterNum == 0)//物品數量不足
         {
             //道具購入視窗
             boosterShop.bType = boosterType;
