@@ -65,9 +65,8 @@ public class GameStartGoalPanel : MonoBehaviour
 
             Texture2D spTexture = Helper.GD()._blockSprites[bType].texture;
 
-            Texture2D myTexture = spTexture;
             var targetNum = GameData.SD().collectModelTargetDic.dictionary[keyStr];
-            Sprite meshSprite = Sprite.Create(myTexture, new Rect(0, 0, myTexture.width, myTexture.height), new Vector2(0.5f, 0.5f), 200.0f);
+            Sprite meshSprite = Sprite.Create(spTexture, new Rect(0, 0, spTexture.width, spTexture.height), new Vector2(0.5f, 0.5f), 200.0f);
 
             collectTargetImgArr[i].GetComponent<Image>().sprite = meshSprite;
             collectTargetTxArr[i].GetComponent<Text>().text = "x" + targetNum.ToString();
