@@ -215,16 +215,16 @@ public class PlayerGuildeScript : MonoBehaviour
         blockClickImg.gameObject.SetActive(true);
         if (isForceClick)
         {
-            var curLightMask = sceneArr[GetCurrentSceneIndex()].GetComponent<PlayerGuildeScene>();
+            var curScene = sceneArr[GetCurrentSceneIndex()].GetComponent<PlayerGuildeScene>();
             // AddComponent puts a new Canvas on every call. Update destroys it after the button is
             // clicked, so each needClickBtn carries at most one Canvas added here.
-            var canvas = curLightMask.needClickBtn.AddComponent<Canvas>();
+            var canvas = curScene.needClickBtn.AddComponent<Canvas>();
             canvas.overrideSorting = true;
             canvas.sortingLayerName = "PlayPanel";
             canvas.sortingOrder = 10;
 
             tapToContinueTx.gameObject.SetActive(false);
-            curLightMask.lightMask.GetComponent<SpriteMask>().enabled = false;
+            curScene.lightMask.GetComponent<SpriteMask>().enabled = false;
         }
         else
         {
@@ -284,8 +284,8 @@ public class PlayerGuildeScript : MonoBehaviour
             {
                 Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                 RaycastHit2D[] hitArr = Physics2D.RaycastAll(ray.origin, ray.direction);
-                foreach (var table in hitArr)
-                    if (table.collider != null && table.collider.name == "mask")
+                foreach (var hit in hitArr)
+                    if (hit.collider != null && hit.collider.name == "mask")
                     {
                         // needClickBtn is read before FlipScene, because FlipScene removes the
                         // front index. After that, GetCurrentSceneIndex would point to the next
