@@ -1,4 +1,4 @@
-// Panels shared by the Map and Level scenes (owner: the Map scene's builder). Build them in this order
+// Panels shared by the Map and Level scenes. Build them in this order
 // (popup, lives, coin shop, booster shop): the coin shop and booster shop look up the panels built before
 // them under the same canvas, and all share the canvas' "Dim" object.
 using UnityEngine;

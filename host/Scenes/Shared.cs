@@ -1,4 +1,4 @@
-// Parts shared by the Start, Map and Level scenes (owner: the Start scene's builder).
+// Parts shared by the Start, Map and Level scenes.
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    // Blocks, tiles, groups and effects the GameData object hands to the Level scene (owner: the Level builder).
+    // Blocks, tiles, groups and effects the GameData object hands to the Level scene.
     static partial void LevelPrefabs(GameData gd);
 
     // Every name the scripts give AudioSourcePlayer.PlayWithName / StopWithName.

@@ -17,12 +17,6 @@ namespace GameSparks
     }
 }
 
-namespace GameSparks.RT
-{
-    // Only imported by the project; this keeps the namespace.
-    public static class GameSparksRT { }
-}
-
 namespace GameSparks.Core
 {
     public static class GS
