@@ -16,7 +16,7 @@ public class GameController : MonoBehaviour
     public Group nextGroup;
     public Group previewGroup;
     public Group stayGroup;
-    bool hitGroupTouchOfNum;
+    bool hasKeptGroup;
     bool hitGroupFirstTouch;
     bool gameStarted;
 
@@ -825,7 +825,7 @@ public class GameController : MonoBehaviour
                     {
                         if (!hitGroupFirstTouch)
                         {
-                            if (!hitGroupTouchOfNum)
+                            if (!hasKeptGroup)
                             {
                                 stayGroup.gameObject.SetActive(false);
                                 nextGroup.transform.localPosition = stayGroup.transform.localPosition;
@@ -862,7 +862,7 @@ public class GameController : MonoBehaviour
                                 stayGroup = nextGroup;
                                 stayGroup.GroupState = GroupState.stay;
                                 SpawnNextGroup();
-                                hitGroupTouchOfNum = true;
+                                hasKeptGroup = true;
                                 stayGroup.ResetBlockState();
 
                                 Helper.GD().audioSourcePlayer.PlayWithName("Keep");
