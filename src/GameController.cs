@@ -1050,12 +1050,12 @@ public class GameController : MonoBehaviour
                     List<Block> tmpBlockList = GetBlockNeedCleanList(_value);
                     if (tmpBlockList.Count() > 2)
                     {
-                        bool noNormalState = false;
+                        bool hasNormalBlock = false;
                         foreach (Block b in tmpBlockList)
                         {
                             if (b.State == BlockState.Normal && !Helper.IscollectType(b.Type) && !Helper.IsObstacleType(b.Type))
                             {
-                                noNormalState = true;
+                                hasNormalBlock = true;
                                 break;
                             }
                         }
@@ -1064,7 +1064,7 @@ public class GameController : MonoBehaviour
                         for (int i2 = tmpBlockList.Count() - 1; i2 >= 0; i2--)
                         {
                             Block block = tmpBlockList[i2];
-                            if (noNormalState)
+                            if (hasNormalBlock)
                             {
                                 block.CleanAnim();
                                 block._cleanController = cleanController;
@@ -1721,18 +1721,18 @@ public class GameController : MonoBehaviour
     {
         yield return new WaitUntil(() =>
         {
-            bool isAllZero = false;
+            bool hasNonZeroCount = false;
 
             foreach (Block b in _blockDic.Values.ToList())
             {
                 if (b.BlockCount != 0)
                 {
-                    isAllZero = true;
+                    hasNonZeroCount = true;
                     break;
                 }
             }
 
-            return !isAllZero;
+            return !hasNonZeroCount;
         });
         Action tpWork = () =>
         {
@@ -1867,16 +1867,16 @@ public class GameController : MonoBehaviour
         bool b = false;
         if (_effectCount <= 0)
         {
-            bool normalStateExits = false;
+            bool stateNotCalmDown = false;
             foreach (Block blockUnit in _blockDic.Values)
             {
                 if (BlockIsCalmDown(blockUnit))
                 {
-                    normalStateExits = true;
+                    stateNotCalmDown = true;
                     break;
                 }
             }
-            if (!normalStateExits)
+            if (!stateNotCalmDown)
             {
                 b = true;
             }
