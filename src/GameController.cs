@@ -58,7 +58,7 @@ public class GameController : MonoBehaviour
                 && !Helper.UC().levelSelectedPopup.isActiveAndEnabled)
             {
                 Helper.GD().gamePlayState = GamePlayState.PendingLevelFailed;
-                Action tpWork = () => {
+                Action calmDownWork = () => {
                     Action work = () =>
                     {
                         if (Helper.GD().gamePlayState == GamePlayState.PendingLevelFailed && Helper.SD().type == LevelType.TargetSore && CurrentPlayerScore >= GameData.SD().targetScore)
@@ -75,13 +75,13 @@ public class GameController : MonoBehaviour
                     };
                     Helper.DW(1.2f, work);
                 };
-                Action<Coroutine> tpWork2 = co => { };
-                StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.5f));
+                Action<Coroutine> setCoroutine = co => { };
+                StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.5f));
             }
 
             if (_currentPlayerMoveNum > 0)
             {
-                Action tpWork = () => {
+                Action calmDownWork = () => {
                     Action work = () =>
                     {
                         if (Helper.GD().gamePlayState == GamePlayState.OutRange)
@@ -92,8 +92,8 @@ public class GameController : MonoBehaviour
                     };
                     Helper.DW(1.2f, work);
                 };
-                Action<Coroutine> tpWork2 = co => { };
-                StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.5f));
+                Action<Coroutine> setCoroutine = co => { };
+                StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.5f));
             }
 
 
@@ -130,12 +130,12 @@ public class GameController : MonoBehaviour
             GameData.Instance.UiController.scoreTxt.text = _currentPlayerScore.ToString();
 
             float goalValue = (float)_currentPlayerScore / (float)_threeStarNum;
-            DOSetter<float> tpWork = x => {
+            DOSetter<float> setFillAmount = x => {
                 GameData.Instance.UiController.StarBarFillAmount.fillAmount = x;
                 Helper.UC().ValueChangeCheck();
             };
 
-            DOTween.To(tpWork, GameData.Instance.UiController.StarBarFillAmount.fillAmount, goalValue, 0.5f);
+            DOTween.To(setFillAmount, GameData.Instance.UiController.StarBarFillAmount.fillAmount, goalValue, 0.5f);
         }
     }
 
@@ -411,10 +411,10 @@ public class GameController : MonoBehaviour
                 }
                 while (count < 3 && isNotFinish);
 
-                float tfloat = 1.6f;
+                float missileDelay = 1.6f;
                 foreach (Block bl in bombList)
                 {
-                    Helper.DW(tfloat, () =>
+                    Helper.DW(missileDelay, () =>
                     {
                         GameObject missileEffect = Helper.UC().GetBoosterRandomBoomMissileEffect(randomBoomChargeEffectPos);
                         missileEffect.transform.DOMove(bl.transform.position, 0.4f, false);
@@ -424,7 +424,7 @@ public class GameController : MonoBehaviour
                             bl.BlockCount = 4;
                         });
                     });
-                    tfloat = tfloat + 0.4f;
+                    missileDelay = missileDelay + 0.4f;
                 }
 
 
@@ -508,9 +508,9 @@ public class GameController : MonoBehaviour
                         Destroy(holeBlackHole.gameObject);
                     });
 
-                    foreach (Block boob in orderedBlocks)
+                    foreach (Block block in orderedBlocks)
                     {
-                        RemoveBlockFromStage(boob);
+                        RemoveBlockFromStage(block);
                     }
                     Helper.GD().gamePlayState = GamePlayState.GamePlayNormal;
                     if (Helper.GD().currentUsingBoosterCompletedCommand != null)
@@ -1274,8 +1274,8 @@ public class GameController : MonoBehaviour
                 }
                 while (shootNum > 0 && targetPosList.Count() > 0)
                 {
-                    int index3 = UnityEngine.Random.Range(0, targetPosList.Count);
-                    BlockPos tPos = targetPosList[index3];
+                    int targetIndex = UnityEngine.Random.Range(0, targetPosList.Count);
+                    BlockPos tPos = targetPosList[targetIndex];
 
                     Block targetBlock = GetBlockInDictionary(tPos.column, tPos.row, _blockDic);
                     if (targetBlock != null)
@@ -1293,7 +1293,7 @@ public class GameController : MonoBehaviour
                             }
                         }
                     }
-                    targetPosList.RemoveAt(index3);
+                    targetPosList.RemoveAt(targetIndex);
                 }
                 Helper.DW(oTime + 0.2f, () => {
                     Destroy(fireBallCharageEffect.gameObject);
@@ -1690,13 +1690,13 @@ public class GameController : MonoBehaviour
     private IEnumerator ForceCreateBlockWork()
     {
         yield return new WaitUntil(() => isFirstTriggerFinish == true);
-        Action tpWork = () =>
+        Action calmDownWork = () =>
         {
             StartCoroutine(HappyTimeCreatBlock(0f, true));
             HappyTimeDelayWork();
         };
 
-        Action<Coroutine> tpWork2 = co =>
+        Action<Coroutine> setCoroutine = co =>
         {
             if (forceCreateBlockCoroutine != null)
             {
@@ -1704,7 +1704,7 @@ public class GameController : MonoBehaviour
             }
             forceCreateBlockCoroutine = co;
         };
-        tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.5f)));
+        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.5f)));
     }
 
     private IEnumerator FinalTrigger()
@@ -1734,7 +1734,7 @@ public class GameController : MonoBehaviour
 
             return !hasNonZeroCount;
         });
-        Action tpWork = () =>
+        Action calmDownWork = () =>
         {
             Helper.GD().gamePlayState = GamePlayState.LevelComplete;
             Helper.DW(1f, () =>
@@ -1742,7 +1742,7 @@ public class GameController : MonoBehaviour
                 Helper.UC().ShowLevelCompleteEffect();
             });
         };
-        Action<Coroutine> tpWork2 = co =>
+        Action<Coroutine> setCoroutine = co =>
         {
             if (showLevelCompleteEffectCoroutine != null)
             {
@@ -1750,13 +1750,13 @@ public class GameController : MonoBehaviour
             }
             showLevelCompleteEffectCoroutine = co;
         };
-        tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 1f)));
+        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 1f)));
 
     }
 
     private void HappyTimeDelayWork()
     {
-        Action tpWork = () =>
+        Action calmDownWork = () =>
         {
             int count = CurrentPlayerMoveNum;
             int index = 0;
@@ -1766,7 +1766,7 @@ public class GameController : MonoBehaviour
                 StartCoroutine(HappyTimeEffect(index * 0.2f));
             }
         };
-        Action<Coroutine> tpWork2 = co =>
+        Action<Coroutine> setCoroutine = co =>
         {
             if (happyTimeCoroutine != null)
             {
@@ -1774,7 +1774,7 @@ public class GameController : MonoBehaviour
             }
             happyTimeCoroutine = co;
         };
-        tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.4f)));
+        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.4f)));
     }
 
     private IEnumerator HappyTimeEffect(float delay)
@@ -1821,8 +1821,8 @@ public class GameController : MonoBehaviour
             }
         }
 
-        Action tpWork = HappyTimeSequence;
-        Action<Coroutine> tpWork2 = co =>
+        Action calmDownWork = HappyTimeSequence;
+        Action<Coroutine> setCoroutine = co =>
         {
             if (happyTimeCoroutine != null)
             {
@@ -1830,7 +1830,7 @@ public class GameController : MonoBehaviour
             }
             happyTimeCoroutine = co;
         };
-        tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.3f)));
+        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.3f)));
     }
     protected IEnumerator DoWorkAfterCalmDown(Action act, Action<Coroutine> setCoroutine, float delay = 0f)
     {
@@ -2022,7 +2022,7 @@ public class GameController : MonoBehaviour
     {
         if (GameData.Instance.gamePlayState != GamePlayState.OutRange)
         {
-            Action tpWork = () =>
+            Action calmDownWork = () =>
             {
                 previewGroup.transform.localPosition = GroupStartPositionFormLevelData;
                 List<Vector2> grouBlockList = new List<Vector2>();
@@ -2041,26 +2041,26 @@ public class GameController : MonoBehaviour
                 {
                     Helper.DW(0.2f, () =>
                     {
-                        bool tpB = false;
+                        bool isOutRange = false;
                         if (previewGroup != null)
                         {
                             if (!CheckIsValidPosition(grouBlockList, previewGroup.transform))
                             {
                                 if (CurrentPlayerMoveNum > 0 && !Helper.UC().levelSelectedPopup.isActiveAndEnabled)
                                 {
-                                    tpB = true;
+                                    isOutRange = true;
                                     GameData.Instance.gamePlayState = GamePlayState.OutRange;
                                 }
                             }
                         }
-                        if (!tpB)
+                        if (!isOutRange)
                         {
                             SpawnNextGroup();
                         }
                     });
                 }
             };
-            Action<Coroutine> tpWork2 = co =>
+            Action<Coroutine> setCoroutine = co =>
             {
                 if (spawnNextGroupBeforeNoEffectCoroutine != null)
                 {
@@ -2068,7 +2068,7 @@ public class GameController : MonoBehaviour
                 }
                 spawnNextGroupBeforeNoEffectCoroutine = co;
             };
-            tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.2f)));
+            setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.2f)));
         }
     }
     public void PauseGame()
