@@ -1956,15 +1956,15 @@ public class GameController : MonoBehaviour
 
     private void GetHappyTimeCreateBlockRandomType(Block block)
     {
-        List<BlockType> obstacleList = new List<BlockType>();
-        obstacleList.Add(BlockType.type1);
-        obstacleList.Add(BlockType.type2);
-        obstacleList.Add(BlockType.type3);
-        obstacleList.Add(BlockType.type4);
-        obstacleList.Add(BlockType.type5);
-        obstacleList.Add(BlockType.type6);
-        obstacleList.Add(BlockType.type7);
-        List<BlockType> blockList = new List<BlockType>(obstacleList);
+        List<BlockType> candyList = new List<BlockType>();
+        candyList.Add(BlockType.type1);
+        candyList.Add(BlockType.type2);
+        candyList.Add(BlockType.type3);
+        candyList.Add(BlockType.type4);
+        candyList.Add(BlockType.type5);
+        candyList.Add(BlockType.type6);
+        candyList.Add(BlockType.type7);
+        List<BlockType> blockList = new List<BlockType>(candyList);
         do
         {
             int index = UnityEngine.Random.Range(0, blockList.Count());
