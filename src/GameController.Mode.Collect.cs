@@ -109,8 +109,8 @@ public class CollectGameController : GameController
                 Vector3 targetPos = GameData.Instance.UiController.collectImgArr[i].transform.position;
 				float dis = ((Vector2)(targetPos - block.transform.position)).magnitude;
 				float speedFactor = 14;
-				float speed2 = speedFactor -  Mathf.Max(speedFactor - dis, 0);
-				float time = dis / speed2;
+				float speed = speedFactor -  Mathf.Max(speedFactor - dis, 0);
+				float time = dis / speed;
                 AnimationCurve curveX = AnimationCurve.EaseInOut(0, block.transform.position.x, time * 1.0f, targetPos.x);
                 AnimationCurve curveY = AnimationCurve.EaseInOut(0, block.transform.position.y, time * 1.0f, targetPos.y);
 				AnimationCurve curveScale = new AnimationCurve (new Keyframe (0.7f, 1), new Keyframe (time, 1));
@@ -169,9 +169,9 @@ public class CollectGameController : GameController
 
 	protected override void DoGameCompletedCheck(){
 		isAllCollect = true;
-		foreach (GameObject scoreobj in Helper.UC ().collectTxArr) {
-			Text scoreTxt = scoreobj.GetComponent<Text> ();
-			if (int.Parse (scoreTxt.text) > 0) {
+		foreach (GameObject countObj in Helper.UC ().collectTxArr) {
+			Text countTxt = countObj.GetComponent<Text> ();
+			if (int.Parse (countTxt.text) > 0) {
 				isAllCollect = false;
 				break;
 			}
