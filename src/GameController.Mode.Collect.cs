@@ -74,7 +74,7 @@ public class CollectGameController : GameController
             string key = keyList[i];
             int[] typeArr = GameController.GetChoiseBlockTypeByKeyStr(key);
             int blockType = typeArr[0];
-            if (blockType == (int)bType || (bType == BlockType.cookie5 && blockType == 7) || (bType == BlockType.cookie4 && blockType == 7) || (bType == BlockType.cookie3 && blockType == 7) || (bType == BlockType.cookie2 && blockType == 7))
+            if (blockType == (int)bType || (bType == BlockType.cookie5 && blockType == (int)BlockType.cookie1) || (bType == BlockType.cookie4 && blockType == (int)BlockType.cookie1) || (bType == BlockType.cookie3 && blockType == (int)BlockType.cookie1) || (bType == BlockType.cookie2 && blockType == (int)BlockType.cookie1))
             {
                 int targetCount = int.Parse(GameData.Instance.UiController.collectTxArr[i].GetComponent<Text>().text) - 1;
 
