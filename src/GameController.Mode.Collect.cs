@@ -20,8 +20,7 @@ public class CollectGameController : GameController
             string key = keyList[i];
             int[] typeArr = GameController.GetChoiseBlockTypeByKeyStr(key);
             int blockType = typeArr[0];
-            Texture2D texture = _gd._blockSprites[blockType].texture;
-            Texture2D tex = texture;
+            Texture2D tex = _gd._blockSprites[blockType].texture;
             this.targetNum = GameData.SD().collectModelTargetDic.dictionary[key];
             Sprite sprite = Sprite.Create(tex, new Rect(0, 0, (float)tex.width, (float)tex.height), new Vector2(0.5f, 0.5f), 200);
 

@@ -869,8 +869,6 @@ public class GameController : MonoBehaviour
                             }
                             else
                             {
-                                Vector2 tmp = GroupStartPositionFormLevelData;
-
                                 if (nextGroup.GroupType != GroupType.groupType3)
                                 {
                                     if ((int)nextGroup.transform.eulerAngles.z == 90)
@@ -900,7 +898,7 @@ public class GameController : MonoBehaviour
                                     }
                                 }
                                 nextGroup.transform.localPosition = stayGroup.transform.localPosition;
-                                stayGroup.transform.localPosition = tmp;
+                                stayGroup.transform.localPosition = GroupStartPositionFormLevelData;
                                 nextGroup.GetComponent<Group>().enabled = false;
                                 Group theSaveGroup = nextGroup;
                                 nextGroup = stayGroup;
@@ -954,8 +952,7 @@ public class GameController : MonoBehaviour
 
     public static string getBlockPosStr(int column, int row)
     {
-        string str = column + "," + row;
-        return str;
+        return column + "," + row;
     }
 
     public BlockPos getBlockPosByRealPos(Vector2 pos)
@@ -1287,8 +1284,7 @@ public class GameController : MonoBehaviour
                                 if (!targetBlock.blockIsInGroup)
                                 {
                                     shootNum--;
-                                    Vector3 tPos2 = targetBlock.transform.position;
-                                    StartCoroutine(ShootFireBallToTarget(block.transform.position, tPos2, tPos, rott));
+                                    StartCoroutine(ShootFireBallToTarget(block.transform.position, targetBlock.transform.position, tPos, rott));
                                 }
                             }
                         }
@@ -1429,8 +1425,7 @@ public class GameController : MonoBehaviour
             column = pos.column,
             row = pos.row
         };
-        bool result = _tileDic.ContainsKey(getBlockPosStr(newPos.column, newPos.row)) && _tileDic[getBlockPosStr(newPos.column, newPos.row)].IsNoneTile;
-        return result;
+        return _tileDic.ContainsKey(getBlockPosStr(newPos.column, newPos.row)) && _tileDic[getBlockPosStr(newPos.column, newPos.row)].IsNoneTile;
     }
 
     public void BlockDropDown()
@@ -1539,8 +1534,7 @@ public class GameController : MonoBehaviour
     protected float GetDropDownTime()
     {
         LevelUnitData selectedLvdata = GameData.Instance.selectedLvdata;
-        float delay = UnityEngine.Random.Range((float)selectedLvdata.dropDownTime.x, (float)selectedLvdata.dropDownTime.y);
-        return delay;
+        return UnityEngine.Random.Range((float)selectedLvdata.dropDownTime.x, (float)selectedLvdata.dropDownTime.y);
     }
 
     void GetObstacleRandomType(Block block)
@@ -1620,7 +1614,7 @@ public class GameController : MonoBehaviour
         Texture2D outPut = new Texture2D(img.width, img.height, TextureFormat.ARGB32, false);
 
         outPut.SetPixels(imgPix);
-        outPut.Apply(); ;
+        outPut.Apply();
 
         return outPut;
     }
@@ -1821,7 +1815,6 @@ public class GameController : MonoBehaviour
             }
         }
 
-        Action calmDownWork = HappyTimeSequence;
         Action<Coroutine> setCoroutine = co =>
         {
             if (happyTimeCoroutine != null)
@@ -1830,7 +1823,7 @@ public class GameController : MonoBehaviour
             }
             happyTimeCoroutine = co;
         };
-        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.3f)));
+        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(HappyTimeSequence, setCoroutine, 0.3f)));
     }
     protected IEnumerator DoWorkAfterCalmDown(Action act, Action<Coroutine> setCoroutine, float delay = 0f)
     {
