@@ -20,8 +20,7 @@ public class CollectGameController : GameController
             string key = keyList[i];
             int[] typeArr = GameController.GetChoiseBlockTypeByKeyStr(key);
             int blockType = typeArr[0];
-            Texture2D texture = _gd._blockSprites[blockType].texture;
-            Texture2D tex = texture;
+            Texture2D tex = _gd._blockSprites[blockType].texture;
             this.targetNum = GameData.SD().collectModelTargetDic.dictionary[key];
             Sprite sprite = Sprite.Create(tex, new Rect(0, 0, (float)tex.width, (float)tex.height), new Vector2(0.5f, 0.5f), 200);
 
@@ -74,7 +73,7 @@ public class CollectGameController : GameController
             string key = keyList[i];
             int[] typeArr = GameController.GetChoiseBlockTypeByKeyStr(key);
             int blockType = typeArr[0];
-            if (blockType == (int)bType || (bType == BlockType.cookie5 && blockType == 7) || (bType == BlockType.cookie4 && blockType == 7) || (bType == BlockType.cookie3 && blockType == 7) || (bType == BlockType.cookie2 && blockType == 7))
+            if (blockType == (int)bType || (bType == BlockType.cookie5 && blockType == (int)BlockType.cookie1) || (bType == BlockType.cookie4 && blockType == (int)BlockType.cookie1) || (bType == BlockType.cookie3 && blockType == (int)BlockType.cookie1) || (bType == BlockType.cookie2 && blockType == (int)BlockType.cookie1))
             {
                 int targetCount = int.Parse(GameData.Instance.UiController.collectTxArr[i].GetComponent<Text>().text) - 1;
 
@@ -109,8 +108,8 @@ public class CollectGameController : GameController
                 Vector3 targetPos = GameData.Instance.UiController.collectImgArr[i].transform.position;
 				float dis = ((Vector2)(targetPos - block.transform.position)).magnitude;
 				float speedFactor = 14;
-				float speed2 = speedFactor -  Mathf.Max(speedFactor - dis, 0);
-				float time = dis / speed2;
+				float speed = speedFactor -  Mathf.Max(speedFactor - dis, 0);
+				float time = dis / speed;
                 AnimationCurve curveX = AnimationCurve.EaseInOut(0, block.transform.position.x, time * 1.0f, targetPos.x);
                 AnimationCurve curveY = AnimationCurve.EaseInOut(0, block.transform.position.y, time * 1.0f, targetPos.y);
 				AnimationCurve curveScale = new AnimationCurve (new Keyframe (0.7f, 1), new Keyframe (time, 1));
@@ -169,9 +168,9 @@ public class CollectGameController : GameController
 
 	protected override void DoGameCompletedCheck(){
 		isAllCollect = true;
-		foreach (GameObject scoreobj in Helper.UC ().collectTxArr) {
-			Text scoreTxt = scoreobj.GetComponent<Text> ();
-			if (int.Parse (scoreTxt.text) > 0) {
+		foreach (GameObject countObj in Helper.UC ().collectTxArr) {
+			Text countTxt = countObj.GetComponent<Text> ();
+			if (int.Parse (countTxt.text) > 0) {
 				isAllCollect = false;
 				break;
 			}

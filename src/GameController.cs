@@ -16,7 +16,7 @@ public class GameController : MonoBehaviour
     public Group nextGroup;
     public Group previewGroup;
     public Group stayGroup;
-    bool hitGroupTouchOfNum;
+    bool hasKeptGroup;
     bool hitGroupFirstTouch;
     bool gameStarted;
 
@@ -58,7 +58,7 @@ public class GameController : MonoBehaviour
                 && !Helper.UC().levelSelectedPopup.isActiveAndEnabled)
             {
                 Helper.GD().gamePlayState = GamePlayState.PendingLevelFailed;
-                Action tpWork = () => {
+                Action calmDownWork = () => {
                     Action work = () =>
                     {
                         if (Helper.GD().gamePlayState == GamePlayState.PendingLevelFailed && Helper.SD().type == LevelType.TargetSore && CurrentPlayerScore >= GameData.SD().targetScore)
@@ -75,13 +75,13 @@ public class GameController : MonoBehaviour
                     };
                     Helper.DW(1.2f, work);
                 };
-                Action<Coroutine> tpWork2 = co => { };
-                StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.5f));
+                Action<Coroutine> setCoroutine = co => { };
+                StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.5f));
             }
 
             if (_currentPlayerMoveNum > 0)
             {
-                Action tpWork = () => {
+                Action calmDownWork = () => {
                     Action work = () =>
                     {
                         if (Helper.GD().gamePlayState == GamePlayState.OutRange)
@@ -92,8 +92,8 @@ public class GameController : MonoBehaviour
                     };
                     Helper.DW(1.2f, work);
                 };
-                Action<Coroutine> tpWork2 = co => { };
-                StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.5f));
+                Action<Coroutine> setCoroutine = co => { };
+                StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.5f));
             }
 
 
@@ -130,12 +130,12 @@ public class GameController : MonoBehaviour
             GameData.Instance.UiController.scoreTxt.text = _currentPlayerScore.ToString();
 
             float goalValue = (float)_currentPlayerScore / (float)_threeStarNum;
-            DOSetter<float> tpWork = x => {
+            DOSetter<float> setFillAmount = x => {
                 GameData.Instance.UiController.StarBarFillAmount.fillAmount = x;
                 Helper.UC().ValueChangeCheck();
             };
 
-            DOTween.To(tpWork, GameData.Instance.UiController.StarBarFillAmount.fillAmount, goalValue, 0.5f);
+            DOTween.To(setFillAmount, GameData.Instance.UiController.StarBarFillAmount.fillAmount, goalValue, 0.5f);
         }
     }
 
@@ -411,10 +411,10 @@ public class GameController : MonoBehaviour
                 }
                 while (count < 3 && isNotFinish);
 
-                float tfloat = 1.6f;
+                float missileDelay = 1.6f;
                 foreach (Block bl in bombList)
                 {
-                    Helper.DW(tfloat, () =>
+                    Helper.DW(missileDelay, () =>
                     {
                         GameObject missileEffect = Helper.UC().GetBoosterRandomBoomMissileEffect(randomBoomChargeEffectPos);
                         missileEffect.transform.DOMove(bl.transform.position, 0.4f, false);
@@ -424,7 +424,7 @@ public class GameController : MonoBehaviour
                             bl.BlockCount = 4;
                         });
                     });
-                    tfloat = tfloat + 0.4f;
+                    missileDelay = missileDelay + 0.4f;
                 }
 
 
@@ -508,9 +508,9 @@ public class GameController : MonoBehaviour
                         Destroy(holeBlackHole.gameObject);
                     });
 
-                    foreach (Block boob in orderedBlocks)
+                    foreach (Block block in orderedBlocks)
                     {
-                        RemoveBlockFromStage(boob);
+                        RemoveBlockFromStage(block);
                     }
                     Helper.GD().gamePlayState = GamePlayState.GamePlayNormal;
                     if (Helper.GD().currentUsingBoosterCompletedCommand != null)
@@ -825,7 +825,7 @@ public class GameController : MonoBehaviour
                     {
                         if (!hitGroupFirstTouch)
                         {
-                            if (!hitGroupTouchOfNum)
+                            if (!hasKeptGroup)
                             {
                                 stayGroup.gameObject.SetActive(false);
                                 nextGroup.transform.localPosition = stayGroup.transform.localPosition;
@@ -862,15 +862,13 @@ public class GameController : MonoBehaviour
                                 stayGroup = nextGroup;
                                 stayGroup.GroupState = GroupState.stay;
                                 SpawnNextGroup();
-                                hitGroupTouchOfNum = true;
+                                hasKeptGroup = true;
                                 stayGroup.ResetBlockState();
 
                                 Helper.GD().audioSourcePlayer.PlayWithName("Keep");
                             }
                             else
                             {
-                                Vector2 tmp = GroupStartPositionFormLevelData;
-
                                 if (nextGroup.GroupType != GroupType.groupType3)
                                 {
                                     if ((int)nextGroup.transform.eulerAngles.z == 90)
@@ -900,7 +898,7 @@ public class GameController : MonoBehaviour
                                     }
                                 }
                                 nextGroup.transform.localPosition = stayGroup.transform.localPosition;
-                                stayGroup.transform.localPosition = tmp;
+                                stayGroup.transform.localPosition = GroupStartPositionFormLevelData;
                                 nextGroup.GetComponent<Group>().enabled = false;
                                 Group theSaveGroup = nextGroup;
                                 nextGroup = stayGroup;
@@ -954,8 +952,7 @@ public class GameController : MonoBehaviour
 
     public static string getBlockPosStr(int column, int row)
     {
-        string str = column + "," + row;
-        return str;
+        return column + "," + row;
     }
 
     public BlockPos getBlockPosByRealPos(Vector2 pos)
@@ -1050,12 +1047,12 @@ public class GameController : MonoBehaviour
                     List<Block> tmpBlockList = GetBlockNeedCleanList(_value);
                     if (tmpBlockList.Count() > 2)
                     {
-                        bool noNormalState = false;
+                        bool hasNormalBlock = false;
                         foreach (Block b in tmpBlockList)
                         {
                             if (b.State == BlockState.Normal && !Helper.IscollectType(b.Type) && !Helper.IsObstacleType(b.Type))
                             {
-                                noNormalState = true;
+                                hasNormalBlock = true;
                                 break;
                             }
                         }
@@ -1064,7 +1061,7 @@ public class GameController : MonoBehaviour
                         for (int i2 = tmpBlockList.Count() - 1; i2 >= 0; i2--)
                         {
                             Block block = tmpBlockList[i2];
-                            if (noNormalState)
+                            if (hasNormalBlock)
                             {
                                 block.CleanAnim();
                                 block._cleanController = cleanController;
@@ -1274,8 +1271,8 @@ public class GameController : MonoBehaviour
                 }
                 while (shootNum > 0 && targetPosList.Count() > 0)
                 {
-                    int index3 = UnityEngine.Random.Range(0, targetPosList.Count);
-                    BlockPos tPos = targetPosList[index3];
+                    int targetIndex = UnityEngine.Random.Range(0, targetPosList.Count);
+                    BlockPos tPos = targetPosList[targetIndex];
 
                     Block targetBlock = GetBlockInDictionary(tPos.column, tPos.row, _blockDic);
                     if (targetBlock != null)
@@ -1287,13 +1284,12 @@ public class GameController : MonoBehaviour
                                 if (!targetBlock.blockIsInGroup)
                                 {
                                     shootNum--;
-                                    Vector3 tPos2 = targetBlock.transform.position;
-                                    StartCoroutine(ShootFireBallToTarget(block.transform.position, tPos2, tPos, rott));
+                                    StartCoroutine(ShootFireBallToTarget(block.transform.position, targetBlock.transform.position, tPos, rott));
                                 }
                             }
                         }
                     }
-                    targetPosList.RemoveAt(index3);
+                    targetPosList.RemoveAt(targetIndex);
                 }
                 Helper.DW(oTime + 0.2f, () => {
                     Destroy(fireBallCharageEffect.gameObject);
@@ -1429,8 +1425,7 @@ public class GameController : MonoBehaviour
             column = pos.column,
             row = pos.row
         };
-        bool result = _tileDic.ContainsKey(getBlockPosStr(newPos.column, newPos.row)) && _tileDic[getBlockPosStr(newPos.column, newPos.row)].IsNoneTile;
-        return result;
+        return _tileDic.ContainsKey(getBlockPosStr(newPos.column, newPos.row)) && _tileDic[getBlockPosStr(newPos.column, newPos.row)].IsNoneTile;
     }
 
     public void BlockDropDown()
@@ -1539,8 +1534,7 @@ public class GameController : MonoBehaviour
     protected float GetDropDownTime()
     {
         LevelUnitData selectedLvdata = GameData.Instance.selectedLvdata;
-        float delay = UnityEngine.Random.Range((float)selectedLvdata.dropDownTime.x, (float)selectedLvdata.dropDownTime.y);
-        return delay;
+        return UnityEngine.Random.Range((float)selectedLvdata.dropDownTime.x, (float)selectedLvdata.dropDownTime.y);
     }
 
     void GetObstacleRandomType(Block block)
@@ -1620,7 +1614,7 @@ public class GameController : MonoBehaviour
         Texture2D outPut = new Texture2D(img.width, img.height, TextureFormat.ARGB32, false);
 
         outPut.SetPixels(imgPix);
-        outPut.Apply(); ;
+        outPut.Apply();
 
         return outPut;
     }
@@ -1690,13 +1684,13 @@ public class GameController : MonoBehaviour
     private IEnumerator ForceCreateBlockWork()
     {
         yield return new WaitUntil(() => isFirstTriggerFinish == true);
-        Action tpWork = () =>
+        Action calmDownWork = () =>
         {
             StartCoroutine(HappyTimeCreatBlock(0f, true));
             HappyTimeDelayWork();
         };
 
-        Action<Coroutine> tpWork2 = co =>
+        Action<Coroutine> setCoroutine = co =>
         {
             if (forceCreateBlockCoroutine != null)
             {
@@ -1704,7 +1698,7 @@ public class GameController : MonoBehaviour
             }
             forceCreateBlockCoroutine = co;
         };
-        tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.5f)));
+        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.5f)));
     }
 
     private IEnumerator FinalTrigger()
@@ -1721,20 +1715,20 @@ public class GameController : MonoBehaviour
     {
         yield return new WaitUntil(() =>
         {
-            bool isAllZero = false;
+            bool hasNonZeroCount = false;
 
             foreach (Block b in _blockDic.Values.ToList())
             {
                 if (b.BlockCount != 0)
                 {
-                    isAllZero = true;
+                    hasNonZeroCount = true;
                     break;
                 }
             }
 
-            return !isAllZero;
+            return !hasNonZeroCount;
         });
-        Action tpWork = () =>
+        Action calmDownWork = () =>
         {
             Helper.GD().gamePlayState = GamePlayState.LevelComplete;
             Helper.DW(1f, () =>
@@ -1742,7 +1736,7 @@ public class GameController : MonoBehaviour
                 Helper.UC().ShowLevelCompleteEffect();
             });
         };
-        Action<Coroutine> tpWork2 = co =>
+        Action<Coroutine> setCoroutine = co =>
         {
             if (showLevelCompleteEffectCoroutine != null)
             {
@@ -1750,13 +1744,13 @@ public class GameController : MonoBehaviour
             }
             showLevelCompleteEffectCoroutine = co;
         };
-        tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 1f)));
+        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 1f)));
 
     }
 
     private void HappyTimeDelayWork()
     {
-        Action tpWork = () =>
+        Action calmDownWork = () =>
         {
             int count = CurrentPlayerMoveNum;
             int index = 0;
@@ -1766,7 +1760,7 @@ public class GameController : MonoBehaviour
                 StartCoroutine(HappyTimeEffect(index * 0.2f));
             }
         };
-        Action<Coroutine> tpWork2 = co =>
+        Action<Coroutine> setCoroutine = co =>
         {
             if (happyTimeCoroutine != null)
             {
@@ -1774,7 +1768,7 @@ public class GameController : MonoBehaviour
             }
             happyTimeCoroutine = co;
         };
-        tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.4f)));
+        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.4f)));
     }
 
     private IEnumerator HappyTimeEffect(float delay)
@@ -1821,8 +1815,7 @@ public class GameController : MonoBehaviour
             }
         }
 
-        Action tpWork = HappyTimeSequence;
-        Action<Coroutine> tpWork2 = co =>
+        Action<Coroutine> setCoroutine = co =>
         {
             if (happyTimeCoroutine != null)
             {
@@ -1830,7 +1823,7 @@ public class GameController : MonoBehaviour
             }
             happyTimeCoroutine = co;
         };
-        tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.3f)));
+        setCoroutine(StartCoroutine(DoWorkAfterCalmDown(HappyTimeSequence, setCoroutine, 0.3f)));
     }
     protected IEnumerator DoWorkAfterCalmDown(Action act, Action<Coroutine> setCoroutine, float delay = 0f)
     {
@@ -1867,16 +1860,16 @@ public class GameController : MonoBehaviour
         bool b = false;
         if (_effectCount <= 0)
         {
-            bool normalStateExits = false;
+            bool stateNotCalmDown = false;
             foreach (Block blockUnit in _blockDic.Values)
             {
                 if (BlockIsCalmDown(blockUnit))
                 {
-                    normalStateExits = true;
+                    stateNotCalmDown = true;
                     break;
                 }
             }
-            if (!normalStateExits)
+            if (!stateNotCalmDown)
             {
                 b = true;
             }
@@ -1956,15 +1949,15 @@ public class GameController : MonoBehaviour
 
     private void GetHappyTimeCreateBlockRandomType(Block block)
     {
-        List<BlockType> obstacleList = new List<BlockType>();
-        obstacleList.Add(BlockType.type1);
-        obstacleList.Add(BlockType.type2);
-        obstacleList.Add(BlockType.type3);
-        obstacleList.Add(BlockType.type4);
-        obstacleList.Add(BlockType.type5);
-        obstacleList.Add(BlockType.type6);
-        obstacleList.Add(BlockType.type7);
-        List<BlockType> blockList = new List<BlockType>(obstacleList);
+        List<BlockType> candyList = new List<BlockType>();
+        candyList.Add(BlockType.type1);
+        candyList.Add(BlockType.type2);
+        candyList.Add(BlockType.type3);
+        candyList.Add(BlockType.type4);
+        candyList.Add(BlockType.type5);
+        candyList.Add(BlockType.type6);
+        candyList.Add(BlockType.type7);
+        List<BlockType> blockList = new List<BlockType>(candyList);
         do
         {
             int index = UnityEngine.Random.Range(0, blockList.Count());
@@ -2022,7 +2015,7 @@ public class GameController : MonoBehaviour
     {
         if (GameData.Instance.gamePlayState != GamePlayState.OutRange)
         {
-            Action tpWork = () =>
+            Action calmDownWork = () =>
             {
                 previewGroup.transform.localPosition = GroupStartPositionFormLevelData;
                 List<Vector2> grouBlockList = new List<Vector2>();
@@ -2041,26 +2034,26 @@ public class GameController : MonoBehaviour
                 {
                     Helper.DW(0.2f, () =>
                     {
-                        bool tpB = false;
+                        bool isOutRange = false;
                         if (previewGroup != null)
                         {
                             if (!CheckIsValidPosition(grouBlockList, previewGroup.transform))
                             {
                                 if (CurrentPlayerMoveNum > 0 && !Helper.UC().levelSelectedPopup.isActiveAndEnabled)
                                 {
-                                    tpB = true;
+                                    isOutRange = true;
                                     GameData.Instance.gamePlayState = GamePlayState.OutRange;
                                 }
                             }
                         }
-                        if (!tpB)
+                        if (!isOutRange)
                         {
                             SpawnNextGroup();
                         }
                     });
                 }
             };
-            Action<Coroutine> tpWork2 = co =>
+            Action<Coroutine> setCoroutine = co =>
             {
                 if (spawnNextGroupBeforeNoEffectCoroutine != null)
                 {
@@ -2068,7 +2061,7 @@ public class GameController : MonoBehaviour
                 }
                 spawnNextGroupBeforeNoEffectCoroutine = co;
             };
-            tpWork2(StartCoroutine(DoWorkAfterCalmDown(tpWork, tpWork2, 0.2f)));
+            setCoroutine(StartCoroutine(DoWorkAfterCalmDown(calmDownWork, setCoroutine, 0.2f)));
         }
     }
     public void PauseGame()
