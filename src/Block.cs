@@ -183,11 +183,9 @@ public class Block : MonoBehaviour
 
 	public void ChangeColor()
 	{
-		Sprite sp = null;
-
 		// The sprite is indexed by the enum's integer value, so _blockSprites needs an entry for
 		// each BlockType used.
-		sp = GameData.Instance._blockSprites[(int)Type];
+		Sprite sp = GameData.Instance._blockSprites[(int)Type];
 
 		_sprite.GetComponent<SpriteRenderer>().sprite = sp;
 	}
