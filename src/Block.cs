@@ -120,7 +120,7 @@ public class Block : MonoBehaviour
 			}
 			if (blockCount == 5)
 			{
-				_effectIconSprite.gameObject.SetActive(true);
+				_effectIconSprite.SetActive(true);
 				_effectIconSprite.transform.position = transform.position;
 				_effectIconSprite.GetComponent<BlockEffectIcon>().Type = BlockEffect.Star;
 
@@ -133,7 +133,7 @@ public class Block : MonoBehaviour
 			}
 			if (blockCount >= 6)
 			{
-				_effectIconSprite.gameObject.SetActive(true);
+				_effectIconSprite.SetActive(true);
 				_effectIconSprite.transform.position = transform.position;
 				_effectIconSprite.GetComponent<BlockEffectIcon>().Type = BlockEffect.Cross;
 
