@@ -167,11 +167,11 @@ public class Block : MonoBehaviour
 			}
 			else if (_blockDate.iceType == IceType.coverChoco)//choco
 			{
-				coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[5];
+				coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[(int)IceType.coverChoco];
 			}
 			else if (_blockDate.iceType == IceType.coverDoubleBubble)//DoubleBubble
 			{
-				coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[7];
+				coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[(int)IceType.coverDoubleBubble];
 			}
 			else if (coverSprite != null)
 			{

@@ -287,7 +287,7 @@ public class CleanController {
 						});
 					}else if(removedBlock.BlockIceType == IceType.coverDoubleBubble){
 						Helper.DW (0.2f, delegate() {
-							removedBlock.coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[4];
+							removedBlock.coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[(int)IceType.coverBubble];
 							removedBlock.BlockIceType = IceType.coverBubble;
 							removedBlock.State = BlockState.Normal;
 							removedBlock.isHitByEffect = false;
