@@ -148,7 +148,7 @@ public class Group : MonoBehaviour
         for (int i = 0; i < ghostGroup.transform.childCount; i++)
         {
             Transform child = ghostGroup.transform.GetChild(i);
-            child.position = (Vector2)downFlowPosListParent[i] + new Vector2(0, GameData.blockSize.height);
+            child.position = downFlowPosListParent[i] + new Vector2(0, GameData.blockSize.height);
         }
 
         for (int i = 0; i < transform.childCount; i++)
