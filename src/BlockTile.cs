@@ -142,17 +142,17 @@ public class BlockTile : MonoBehaviour {
 
                 if (!hadRightTile)
                 {
+                    bool rightDownHadNone = false;
                     bool rightTopHadNone = false;
-                    bool rightDowHadNone = false;
                     if (!hadDownTile)
                     {
-                        rightTopHadNone = true;
+                        rightDownHadNone = true;
                     }
                     if (!hadTopTile)
                     {
-                        rightDowHadNone = true;
+                        rightTopHadNone = true;
                     }
-                    if (rightTopHadNone && rightDowHadNone)
+                    if (rightDownHadNone && rightTopHadNone)
                     {
                         tileSp.GetComponent<SpriteRenderer>().sprite = tileAngelSepcialSp;
                         tileSp.transform.localScale = new Vector2(1f, 1f);
@@ -162,17 +162,17 @@ public class BlockTile : MonoBehaviour {
 
                 if (!hadLeftTile)
                 {
-                    bool leftTopHadNone = false;
                     bool leftDownHadNone = false;
+                    bool leftTopHadNone = false;
                     if (!hadDownTile)
-                    {
-                        leftTopHadNone = true;
-                    }
-                    if (!hadTopTile)
                     {
                         leftDownHadNone = true;
                     }
-                    if (leftTopHadNone && leftDownHadNone)
+                    if (!hadTopTile)
+                    {
+                        leftTopHadNone = true;
+                    }
+                    if (leftDownHadNone && leftTopHadNone)
                     {
                         tileSp.GetComponent<SpriteRenderer>().sprite = tileAngelSepcialSp;
                         tileSp.transform.localScale = new Vector2(1f, 1f);
