@@ -11,14 +11,12 @@ public class LevelDB
     {
         Debug.Log(_L_path + level);
         TextAsset levelAsset = Resources.Load<TextAsset>(_L_path + level);
-        LevelData levelData;
         if (levelAsset == null)
             Debug.Log("[LevelLoader]: Load error >>> No level " + level);
         else
         {
             String levelString = levelAsset.ToString();
-            levelData = JsonUtility.FromJson<LevelData>(levelString);
-            return levelData;
+            return JsonUtility.FromJson<LevelData>(levelString);
         }
         return null;
     }
