@@ -120,7 +120,7 @@ public class Block : MonoBehaviour
 			}
 			if (blockCount == 5)
 			{
-				_effectIconSprite.gameObject.SetActive(true);
+				_effectIconSprite.SetActive(true);
 				_effectIconSprite.transform.position = transform.position;
 				_effectIconSprite.GetComponent<BlockEffectIcon>().Type = BlockEffect.Star;
 
@@ -133,7 +133,7 @@ public class Block : MonoBehaviour
 			}
 			if (blockCount >= 6)
 			{
-				_effectIconSprite.gameObject.SetActive(true);
+				_effectIconSprite.SetActive(true);
 				_effectIconSprite.transform.position = transform.position;
 				_effectIconSprite.GetComponent<BlockEffectIcon>().Type = BlockEffect.Cross;
 
@@ -167,11 +167,11 @@ public class Block : MonoBehaviour
 			}
 			else if (_blockDate.iceType == IceType.coverChoco)//choco
 			{
-				coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[5];
+				coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[(int)IceType.coverChoco];
 			}
 			else if (_blockDate.iceType == IceType.coverDoubleBubble)//DoubleBubble
 			{
-				coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[7];
+				coverSprite.GetComponent<SpriteRenderer>().sprite = Helper.GD()._IceSprites[(int)IceType.coverDoubleBubble];
 			}
 			else if (coverSprite != null)
 			{
@@ -183,11 +183,9 @@ public class Block : MonoBehaviour
 
 	public void ChangeColor()
 	{
-		Sprite sp = null;
-
 		// The sprite is indexed by the enum's integer value, so _blockSprites needs an entry for
 		// each BlockType used.
-		sp = GameData.Instance._blockSprites[(int)Type];
+		Sprite sp = GameData.Instance._blockSprites[(int)Type];
 
 		_sprite.GetComponent<SpriteRenderer>().sprite = sp;
 	}
