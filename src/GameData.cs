@@ -694,8 +694,8 @@ public class GameData : MonoBehaviour
             var sd = Newtonsoft.Json.JsonConvert.DeserializeObject<GameSaveData>(decryptedData);
             if (PlayerPrefs.HasKey("uid5"))
             {
-                string riveuid = Crypt.Decrypt(PlayerPrefs.GetString("uid5"));
-                if (int.Parse(sd.uid) == int.Parse(riveuid))
+                string savedUid = Crypt.Decrypt(PlayerPrefs.GetString("uid5"));
+                if (int.Parse(sd.uid) == int.Parse(savedUid))
                 {
                     gameSaveData = sd;
                     Debug.Log("uid match");
@@ -913,10 +913,10 @@ public class GameData : MonoBehaviour
     {
         int allStarGetedNum = 0;
 
-        List<int> dataGetedStarIndexList = gameSaveData.starData.Values.ToList<int>();
-        foreach (int starIndex in dataGetedStarIndexList)
+        List<int> levelStarNumList = gameSaveData.starData.Values.ToList<int>();
+        foreach (int levelStarNum in levelStarNumList)
         {
-            allStarGetedNum += starIndex;
+            allStarGetedNum += levelStarNum;
         }
         return allStarGetedNum;
     }
