@@ -528,7 +528,7 @@ public class GameData : MonoBehaviour
             }
             else
             {
-                _selectedLevelNum = -1;
+                _selectedLevelNum = Helper.DEFAULT_LEVEL_SELECTED_NUM;
             }
             if (string.Equals(I2.Loc.LocalizationManager.CurrentLanguage, "Chinese (Simplified)"))
             {

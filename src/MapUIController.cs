@@ -297,7 +297,7 @@ public class MapUIController : MonoBehaviour
     void MoveMapContentToRightPosition()
     {
         int caculateLevelNum = 0;//要自动定位到的关卡编号
-        if (Helper.GD().SelectedLevelNum == -1)
+        if (Helper.GD().SelectedLevelNum == Helper.DEFAULT_LEVEL_SELECTED_NUM)
         {
             caculateLevelNum = levelsMap.lastUnlockedNumber;
         }
