@@ -130,10 +130,10 @@ public class MapUIController : MonoBehaviour
         {
             foreach (var fData in friendsList)
             {
-                var fStarNum = int.Parse(Helper.CheckAndGetStr("level", fData));
-                if (fStarNum > 5 && friendDataRec.ContainsKey(fStarNum) == false)//第五关之前和关卡没解锁不显示
+                var fLevelNum = int.Parse(Helper.CheckAndGetStr("level", fData));
+                if (fLevelNum > 5 && friendDataRec.ContainsKey(fLevelNum) == false)//第五关之前和关卡没解锁不显示
                 {
-                    var mapLevel = levelsMap.GetLevel(fStarNum);
+                    var mapLevel = levelsMap.GetLevel(fLevelNum);
                     if (mapLevel != null)
                     {
                         var userId = Helper.CheckAndGetStr("userId", fData);
@@ -145,7 +145,7 @@ public class MapUIController : MonoBehaviour
                             friendAv.transform.position = mapLevel.transform.position;
                             Helper.AvatarProcess(friendAv.avatarImg, fData, int.Parse(avatarID));
                             friendAv.gameObject.SetActive(true);
-                            friendDataRec[fStarNum] = true;
+                            friendDataRec[fLevelNum] = true;
                         }
                     }
                 }
