@@ -26,7 +26,7 @@ public class StarRewardItem : MonoBehaviour
     private void Start()
     {
         normalBtnSp = getButtonImg.sprite;
-        buttonTxNormalColor = ((UnityEngine.UI.Shadow)(getButtonTx.gameObject.GetComponent<Outline>())).effectColor;
+        buttonTxNormalColor = getButtonTx.gameObject.GetComponent<Outline>().effectColor;
     }
 
     private void OnEnable()
@@ -54,7 +54,7 @@ public class StarRewardItem : MonoBehaviour
                 getButtonTx.text = (LocalizedString)"locked";
             }
 
-            ((UnityEngine.UI.Shadow)(getButtonTx.gameObject.GetComponent<Outline>())).effectColor = buttonTxDisableColor;
+            getButtonTx.gameObject.GetComponent<Outline>().effectColor = buttonTxDisableColor;
             getButtonImg.sprite = getButtonLockSp;
             getButton.GetComponent<Ricimi.AnimatedButton>().enabled = false;
             getButton.GetComponent<Animator>().enabled = false;
@@ -62,7 +62,7 @@ public class StarRewardItem : MonoBehaviour
         }
         else
         {
-            ((UnityEngine.UI.Shadow)(getButtonTx.gameObject.GetComponent<Outline>())).effectColor = buttonTxNormalColor;
+            getButtonTx.gameObject.GetComponent<Outline>().effectColor = buttonTxNormalColor;
             getButtonImg.sprite = normalBtnSp;
             getButton.GetComponent<Ricimi.AnimatedButton>().enabled = true;
             getButton.GetComponent<Animator>().enabled = true;
