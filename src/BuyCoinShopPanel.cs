@@ -86,12 +86,12 @@ public class BuyCoinShopPanel : MonoBehaviour
         priceTxArr[5].text = Purchaser.m_StoreController.products.WithID("com.talrezo.coin6").metadata.localizedPriceString;
 
         LocalizedString coinsText = "Coins";
-        numberTxArr[0].text = "+ " + 60 + " " + (string)coinsText;
-        numberTxArr[1].text = "+ " + 135 + " " + (string)coinsText;
-        numberTxArr[2].text = "+ " + 275 + " " + (string)coinsText;
-        numberTxArr[3].text = "+ " + 575 + " " + (string)coinsText;
-        numberTxArr[4].text = "+ " + 1475 + " " + (string)coinsText;
-        numberTxArr[5].text = "+ " + 3125 + " " + (string)coinsText;
+        numberTxArr[0].text = "+ " + InAppPurchaseNumber.Coin1 + " " + (string)coinsText;
+        numberTxArr[1].text = "+ " + InAppPurchaseNumber.Coin2 + " " + (string)coinsText;
+        numberTxArr[2].text = "+ " + InAppPurchaseNumber.Coin3 + " " + (string)coinsText;
+        numberTxArr[3].text = "+ " + InAppPurchaseNumber.Coin4 + " " + (string)coinsText;
+        numberTxArr[4].text = "+ " + InAppPurchaseNumber.Coin5 + " " + (string)coinsText;
+        numberTxArr[5].text = "+ " + InAppPurchaseNumber.Coin6 + " " + (string)coinsText;
     }
 
     void OnEnable()
@@ -176,22 +176,22 @@ public class BuyCoinShopPanel : MonoBehaviour
         switch (productID)
         {
             case "com.talrezo.coin1":
-                addCoinNum = 60;
+                addCoinNum = InAppPurchaseNumber.Coin1;
                 break;
             case "com.talrezo.coin2":
-                addCoinNum = 135;
+                addCoinNum = InAppPurchaseNumber.Coin2;
                 break;
             case "com.talrezo.coin3":
-                addCoinNum = 275;
+                addCoinNum = InAppPurchaseNumber.Coin3;
                 break;
             case "com.talrezo.coin4":
-                addCoinNum = 575;
+                addCoinNum = InAppPurchaseNumber.Coin4;
                 break;
             case "com.talrezo.coin5":
-                addCoinNum = 1475;
+                addCoinNum = InAppPurchaseNumber.Coin5;
                 break;
             case "com.talrezo.coin6":
-                addCoinNum = 3125;
+                addCoinNum = InAppPurchaseNumber.Coin6;
                 break;
             default:
                 break;
