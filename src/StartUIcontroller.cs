@@ -83,7 +83,7 @@ public class StartUIcontroller : MonoBehaviour
 		// Set before any handler call so the next call reveals the menu rather than updating the
 		// connect panel.
 		isFirstInit = true;
-		// isAccountInit is set on the first pass, so any later Init skips account setup and
+		// isInitAccount is set on the first pass, so any later Init skips account setup and
 		// reveals the menu at once.
 		if (Helper.GD().isInitAccount)
 		{
